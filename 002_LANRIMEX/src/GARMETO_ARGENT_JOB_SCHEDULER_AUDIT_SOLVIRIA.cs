@@ -111,7 +111,7 @@ namespace LANRIMEX
                 GlobalVariables.g_db_type = type;
                 // The backend writes the connection string into the global and may hand back extra
                 // settings.
-                bool result = backend_handler.Initialize(Json, ref GlobalVariables.g_connection_string, ref initEx);
+                bool result = backend_handler.Initialize(Json, out GlobalVariables.g_connection_string, out initEx);
                 // Only settings present in initEx replace the globals; absent ones keep their
                 // earlier values.
                 if (initEx != null)

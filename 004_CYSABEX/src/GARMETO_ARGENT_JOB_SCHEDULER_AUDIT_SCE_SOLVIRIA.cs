@@ -7,7 +7,6 @@ using GARMETO_ARGENT_JOB_SCHEDULER_AUDIT_DATA.Common;
 using Newtonsoft.Json;
 using SOLBENO;
 using System.Reflection;
-using CYSABEX.Mappers;
 using log4net;
 using System.Data.SqlServerCe;
 using CYSABEX.Common;

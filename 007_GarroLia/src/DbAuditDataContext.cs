@@ -119,7 +119,7 @@ namespace GarroLia
             // datetime2 keeps the full .NET DateTime range and precision of the UTC time.
             modelBuilder.Entity<T>()
                 .Property(c => c.event_time_utc)
-                .HasColumnName("TIME_UTC")
+                .HasColumnName("EVENT_TIME_UTC")
                 .HasColumnType("datetime2")
                 .IsRequired();
             modelBuilder.Entity<T>()
