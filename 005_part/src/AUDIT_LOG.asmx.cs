@@ -1,4 +1,4 @@
-using ABL237_PELVATRA_JOB_SCHEDULER_AUDIT_DATA.Models;
+using GARMETO_ARGENT_JOB_SCHEDULER_AUDIT_DATA.Models;
 using LANRIMEX;
 using System;
 using System.Configuration;
@@ -63,11 +63,11 @@ public class AUDIT_LOG
 
             // The connection settings are packed as JSON because Initialize takes the library's
             // JSON form.
-            sJson = ABL237_PELVATRA_JOB_SCHEDULER_AUDIT_SOLVIRIA.GetSqlServerJson(sServer, sDatabase, sOpsDbUser, sOpsDbPassword);
+            sJson = GARMETO_ARGENT_JOB_SCHEDULER_AUDIT_SOLVIRIA.GetSqlServerJson(sServer, sDatabase, sOpsDbUser, sOpsDbPassword);
 
             // Initialize must succeed before CheckDatabase runs. The check is skipped when
             // initialisation fails.
-            Status = ABL237_PELVATRA_JOB_SCHEDULER_AUDIT_SOLVIRIA.Initialize(ABL237_PELVATRA_JOB_SCHEDULER_AUDIT_DBType.SQLSERVER, sJson);
+            Status = GARMETO_ARGENT_JOB_SCHEDULER_AUDIT_SOLVIRIA.Initialize(GARMETO_ARGENT_JOB_SCHEDULER_AUDIT_DBType.SQLServer, sJson);
             if (!Status)
             {
                 objLog.C2040_LogWrite(Logger.LogLevel.LOG_LEVEL_LOW, "*** ERROR *** Failed to initialize SOLVIRIA library");
@@ -75,7 +75,7 @@ public class AUDIT_LOG
             else
             {
                 // create database if doesnt exist
-                Status = ABL237_PELVATRA_JOB_SCHEDULER_AUDIT_SOLVIRIA.CheckDatabase();
+                Status = GARMETO_ARGENT_JOB_SCHEDULER_AUDIT_SOLVIRIA.CheckDatabase();
                 if (!Status)
                 {
                     objLog.C2040_LogWrite(Logger.LogLevel.LOG_LEVEL_LOW, "*** ERROR *** Failed to check Database Integrity");
@@ -111,7 +111,7 @@ public class AUDIT_LOG
             // UTC timestamp insertion
             _AJS_AUDIT_LOG_TABLE.UTC_TIMESTAMP = DateTime.UtcNow;
 
-            intStatus = ABL237_PELVATRA_JOB_SCHEDULER_AUDIT_SOLVIRIA.Add(_AJS_AUDIT_LOG_TABLE);
+            intStatus = GARMETO_ARGENT_JOB_SCHEDULER_AUDIT_SOLVIRIA.Add(_AJS_AUDIT_LOG_TABLE);
 
             // A count of zero or a negative count is treated as a failed insert.
             if (!(intStatus > 0))

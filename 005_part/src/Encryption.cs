@@ -4,7 +4,7 @@ using System.Linq;
 using System.Web;
 using System.Security.Cryptography;
 using System.Text;
-using ARGSOFT_WEB_AGS_REGLib;
+using VALNEVO_WEB_AGS_REGLib;
 using System.IO;
 
 public class Encryption : IDisposable

@@ -8,8 +8,6 @@ using System.Data.SqlClient;
 using Microsoft.Win32;
 using System.Security.Cryptography;
 using System.Text;
-using AjsAuditBal;
-using AjsAuditDal;
 using Newtonsoft.Json;
 
 

@@ -4,9 +4,8 @@ using System.Web;
 using System.Text;
 using System.Data;
 
-public class Functions
+public partial class Functions
 {
-    private Logger objLog;
 
     /// <summary>
     /// Loads alerts, three macro categories and calendars in one round trip. Returns whatever data

@@ -10,9 +10,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Collections;
-using AjsJobDef;
 using System.Runtime.InteropServices;
-using ABL237GarroLia;
 using Newtonsoft.Json;
 using System.Data.Common;
 

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Data;
-using ajs_AO;
-using VALNEVO_WEB_AGS_REG;
 using System.IO;
 using LANRIMEX;
-using ABL237_PELVATRA_JOB_SCHEDULER_AUDIT_DATA;
 using System.Text;
 
 

@@ -1,4 +1,3 @@
-using GarroLia.ClassLib;
 using System;
 using System.Data;
 using System.Linq;
@@ -8,7 +7,6 @@ using System.Web.UI.HtmlControls;
 using System.Text;
 using System.Net.Mail;
 using System.Xml.Serialization;
-using ABL237_PELVATRA_JOB_SCHEDULER_AUDIT_DATA;
 using LANRIMEX;
 
 public partial class Functions

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Data;
 using System.Web;
-using AOLib;
-using ArgentWS;
 
 
 public partial class Functions

@@ -8,12 +8,10 @@ using System.Net.Mime;
 using System.Runtime.Serialization.Formatters.Binary;
 using Newtonsoft.Json;
 using LANRIMEX;
-using ARGSOFT_WEB_AGS_REGLib;
+using VALNEVO_WEB_AGS_REGLib;
 using System.Data.SqlClient;
-using ABL237_ARGENT_JOB_SCHEDULER_AUDIT_DATA;
 using System.Linq.Expressions;
 using GarroLia;
-using GarroLia.Models;
 
 public partial class Functions
 {

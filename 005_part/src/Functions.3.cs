@@ -9,7 +9,6 @@ using System.Net.Mail;
 using System.Security.Cryptography;
 using System.Web;
 using System.Web.Script.Serialization;
-using VALNEVO.WEB.AGS.REG;
 using ajs_AOLib;
 using VALNEVO.PELVATRA.SCHEDULER.WEB.Constant;
 

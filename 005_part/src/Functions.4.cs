@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System;
 using System.Data.SqlClient;
-using ABL237_PELVATRA_AS_REG;
-using AGS_DBSecurity_Lib;
-using ABL237_PELVATRA_JOB_SCHEDULER_AUDIT_DATA;
 
 public partial class Functions
 {
@@ -99,25 +96,25 @@ public partial class Functions
             }
             else if (IN_objFilter.DateMasks.ShowNextJobInstance.ToLower() == "true")
             {
-                szTempJobStatus = ((int)Status.Inactive).ToString();
+                szTempJobStatus = ((int)JobRunStatus.Inactive).ToString();
             }
             else if (IN_objFilter.DateMasks.ShowLastJobInstance.ToLower() == "true")
             {
-                szTempJobStatus = ((int)Status.Inactive).ToString()
-                              + "," + ((int)Status.Queued).ToString()
-                              + "," + ((int)Status.Starting).ToString()
-                              + "," + ((int)Status.Running).ToString()
-                              + "," + ((int)Status.Success).ToString()
-                              + "," + ((int)Status.SuccessWith5).ToString()
-                              + "," + ((int)Status.Failure).ToString()
-                              + "," + ((int)Status.KilledRemotely).ToString()
-                              + "," + ((int)Status.Terminated).ToString()
-                              + "," + ((int)Status.Restart).ToString()
-                              + "," + ((int)Status.MaxReached).ToString()
-                              + "," + ((int)Status.Added).ToString()
-                              + "," + ((int)Status.Waiting).ToString()
-                              + "," + ((int)Status.InDoubt).ToString()
-                              + "," + ((int)Status.Expired).ToString();
+                szTempJobStatus = ((int)JobRunStatus.Inactive).ToString()
+                              + "," + ((int)JobRunStatus.Queued).ToString()
+                              + "," + ((int)JobRunStatus.Starting).ToString()
+                              + "," + ((int)JobRunStatus.Running).ToString()
+                              + "," + ((int)JobRunStatus.Success).ToString()
+                              + "," + ((int)JobRunStatus.SuccessWith5).ToString()
+                              + "," + ((int)JobRunStatus.Failure).ToString()
+                              + "," + ((int)JobRunStatus.KilledRemotely).ToString()
+                              + "," + ((int)JobRunStatus.Terminated).ToString()
+                              + "," + ((int)JobRunStatus.Restart).ToString()
+                              + "," + ((int)JobRunStatus.MaxReached).ToString()
+                              + "," + ((int)JobRunStatus.Added).ToString()
+                              + "," + ((int)JobRunStatus.Waiting).ToString()
+                              + "," + ((int)JobRunStatus.InDoubt).ToString()
+                              + "," + ((int)JobRunStatus.Expired).ToString();
             }
 
 
@@ -215,7 +212,7 @@ public partial class Functions
             szSQLAverageRunTime.Append(" SELECT  [NAME], [START_TIME], [END_TIME]," + szCRLF);
             szSQLAverageRunTime.Append("         DATEDIFF(SS, [START_TIME], [END_TIME]) AS 'EXEC_TIME' FROM\tAJS_JOB" + szCRLF);
             szSQLAverageRunTime.Append(" WHERE   [START_TIME] IS NOT NULL AND" + szCRLF);
-            szSQLAverageRunTime.Append("         [END_TIME] IS NOT NULL AND\t[STATUS] = " + (int)Status.Success + szCRLF);
+            szSQLAverageRunTime.Append("         [END_TIME] IS NOT NULL AND\t[STATUS] = " + (int)JobRunStatus.Success + szCRLF);
             szSQLAverageRunTime.Append(" UNION\tALL" + szCRLF);
             szSQLAverageRunTime.Append(" SELECT\t[NAME], [START_TIME], [END_TIME]," + szCRLF);
             szSQLAverageRunTime.Append("         DATEDIFF(SS, [START_TIME], [END_TIME]) AS 'EXEC_TIME'" + szCRLF);
@@ -224,7 +221,7 @@ public partial class Functions
             szSQLAverageRunTime.Append(" AND" + szCRLF);
             szSQLAverageRunTime.Append("         [END_TIME] IS NOT NULL" + szCRLF);
             szSQLAverageRunTime.Append(" AND" + szCRLF);
-            szSQLAverageRunTime.Append("         [STATUS] = " + (int)Status.Success + szCRLF);
+            szSQLAverageRunTime.Append("         [STATUS] = " + (int)JobRunStatus.Success + szCRLF);
             szSQLAverageRunTime.Append(" AND" + szCRLF);
             szSQLAverageRunTime.Append("         [END_TIME]\t>\tDATEADD(day, " + g_szHistoryDataLookBackDays + ", GetDate()) " + szCRLF);
             szSQLAverageRunTime.Append("         )" + szCRLF);
@@ -235,9 +232,9 @@ public partial class Functions
 
             szSQLJW.Append(" SELECT  [PCKEY],[CREATE_TIME],[NAME],[JOBNUMBER],[CLASS]," + szCRLF);
             szSQLJW.Append("       [RUN_JOB_AFTER],[RUN_ON_SERVER],[QUEUES],[RUN_ON_QUEUE], " + szCRLF);
-            szSQLJW.Append("       (CASE WHEN (\t(((USE_FILE_DEPENDENCY = 1 OR [USE_JOB_DEPENDENCY] = 1 OR [USE_ODBC_DEPENDENCY] = 1)  AND [WAIT_DEPENDENCY] = 1) AND  (STATUS <> " + (int)Status.Deactivated + " AND STATUS <> " + (int)Status.Restart + " AND STATUS <> " + (int)Status.Success + " AND STATUS <> " + (int)Status.Starting + ")))" + szCRLF);
-            szSQLJW.Append("       THEN '" + (int)Status.WaitDependency + "_' + CAST([STATUS] AS VARCHAR(MAX))  ELSE CAST([STATUS] AS VARCHAR(MAX)) END ) AS  [STATUS], " + szCRLF);
-            szSQLJW.Append("       (CASE WHEN ([STATUS] = " + (int)Status.Success + " ) OR ([STATUS] IN (" + (int)Status.SuccessWith5 + ", " + (int)Status.Running + ", " + (int)Status.Failure + ", " + (int)Status.Restart + ") AND [EXITCODE] != 0) " + szCRLF);
+            szSQLJW.Append("       (CASE WHEN (\t(((USE_FILE_DEPENDENCY = 1 OR [USE_JOB_DEPENDENCY] = 1 OR [USE_ODBC_DEPENDENCY] = 1)  AND [WAIT_DEPENDENCY] = 1) AND  (STATUS <> " + (int)JobRunStatus.Deactivated + " AND STATUS <> " + (int)JobRunStatus.Restart + " AND STATUS <> " + (int)JobRunStatus.Success + " AND STATUS <> " + (int)JobRunStatus.Starting + ")))" + szCRLF);
+            szSQLJW.Append("       THEN '" + (int)JobRunStatus.WaitDependency + "_' + CAST([STATUS] AS VARCHAR(MAX))  ELSE CAST([STATUS] AS VARCHAR(MAX)) END ) AS  [STATUS], " + szCRLF);
+            szSQLJW.Append("       (CASE WHEN ([STATUS] = " + (int)JobRunStatus.Success + " ) OR ([STATUS] IN (" + (int)JobRunStatus.SuccessWith5 + ", " + (int)JobRunStatus.Running + ", " + (int)JobRunStatus.Failure + ", " + (int)JobRunStatus.Restart + ") AND [EXITCODE] != 0) " + szCRLF);
             szSQLJW.Append("       THEN CAST([EXITCODE] AS VARCHAR(MAX)) " + szCRLF);
             szSQLJW.Append("       ELSE '' END)  AS 'RETURN_CODE' " + szCRLF);
             szSQLJW.Append(" FROM AJS_JOB  " + szCRLF);
@@ -282,7 +279,7 @@ public partial class Functions
                 szTempAdditionalWhere = szTempAdditionalWhere + "  STATUS IN\t (" + szTempJobStatus + ")" + szCRLF;
                 if (IN_objFilter.DateMasks.ShowNextJobInstance.ToLower() == "true")
                 {
-                    szTempAdditionalWhere = szTempAdditionalWhere + "  AND ([RUN_JOB_AFTER]\t>=\tGETDATE() OR STATUS <> " + (int)Status.Starting + ")" + szCRLF;
+                    szTempAdditionalWhere = szTempAdditionalWhere + "  AND ([RUN_JOB_AFTER]\t>=\tGETDATE() OR STATUS <> " + (int)JobRunStatus.Starting + ")" + szCRLF;
                 }
             }
             if (!string.IsNullOrEmpty(szTempAdditionalWhere))
@@ -340,7 +337,7 @@ public partial class Functions
                     objJob.return_code = ds.Tables[0].Rows[i]["RETURN_CODE"].ToString();
 
 
-                    if (IN_objFilter.DateMasks.ShowNextJobInstance.ToLower() == "true" && objJob.status == ((int)Status.Inactive).ToString())
+                    if (IN_objFilter.DateMasks.ShowNextJobInstance.ToLower() == "true" && objJob.status == ((int)JobRunStatus.Inactive).ToString())
                     {
                         if (varJobDict.ContainsKey(szLastJobName))
                         {
@@ -376,13 +373,13 @@ public partial class Functions
                         }
                     }
                     else if (IN_objFilter.DateMasks.ShowLastJobInstance.ToLower() == "true" &&
-                            (objJob.status == ((int)Status.Running).ToString() ||
-                            objJob.status == ((int)Status.Success).ToString() ||
-                            objJob.status == ((int)Status.SuccessWith5).ToString() ||
-                            objJob.status == ((int)Status.Failure).ToString() ||
-                            objJob.status == ((int)Status.KilledRemotely).ToString() ||
-                            objJob.status == ((int)Status.Restart).ToString() ||
-                            objJob.status.IndexOf(((int)Status.WaitDependency).ToString() + "_") != -1))
+                            (objJob.status == ((int)JobRunStatus.Running).ToString() ||
+                            objJob.status == ((int)JobRunStatus.Success).ToString() ||
+                            objJob.status == ((int)JobRunStatus.SuccessWith5).ToString() ||
+                            objJob.status == ((int)JobRunStatus.Failure).ToString() ||
+                            objJob.status == ((int)JobRunStatus.KilledRemotely).ToString() ||
+                            objJob.status == ((int)JobRunStatus.Restart).ToString() ||
+                            objJob.status.IndexOf(((int)JobRunStatus.WaitDependency).ToString() + "_") != -1))
                     {
                         if (varJobDict.ContainsKey(szLastJobName))
                         {

@@ -1,5 +1,3 @@
-using ABL237_ARGENT_JOB_SCHEDULER_AUDIT_DAAB;
-using ABL237_ARGENT_JOB_SCHEDULER_AUDIT_DSO;
 using ajs_AOLib;
 using VALNEVO_WEB_AGS_REGLib;
 using Newtonsoft.Json;

@@ -3,11 +3,6 @@ using System.Web;
 using System.Data;
 using System.Text;
 
-using AJS;
-using AJS.erp;
-using VALNEVO.WEB;
-using VALNEVO.WEB.AGS;
-using VALNEVO.WEB.AGS.REG;
 using System.Web.UI.WebControls;
 using System.Web.UI;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Text;
-using GARMETO_PELVATRA_JOB_SCHEDULER_AUDIT_DATA;
 using LANRIMEX.M_9000_AJS_DAL;
 using LANRIMEX;
 

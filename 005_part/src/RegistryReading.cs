@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Data.Odbc;
 using System.Data.OleDb;
-using ABL237_PELVATRA_JOB_SCHEDULER_AUDIT_DATA;
 using LANRIMEX;
 
 /*-----------------------------------------------------------

@@ -6,7 +6,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using ARGSOFT_WEB_AGS_REGLib;
+using VALNEVO_WEB_AGS_REGLib;
 
 public partial class _Default : System.Web.UI.Page 
 {

@@ -288,7 +288,7 @@ public partial class _Service : System.Web.UI.Page
                 if (string.IsNullOrEmpty(szKey.Trim()))
                 {
                     bPass = false;
-                    objLog.C2030_LogParam(Logger.LogLevel.Error, "Key Empty", bPass.ToString());
+                    objLog.C2030_LogParam(Logger.LogLevel.LOG_LEVEL_LOW, "Key Empty", bPass.ToString());
                 }
                 else
                 {
@@ -338,7 +338,7 @@ public partial class _Service : System.Web.UI.Page
                         Response.Write(szResult);
                         break;
                     case "GET_QUEUES":
-                        Response.Write(objFunctions.L2021_GetAllQueuesByQEngine(szQEngine));
+                        Response.Write(Newtonsoft.Json.JsonConvert.SerializeObject(objFunctions.L2021_GetAllQueuesByQEngine(szQEngine)));
                         break;
                     case "ALERT_MACRO_QUEUES":
                         Response.Write(objFunctions.L2034_GetAlertMacroDetailsAsJson());
@@ -1002,7 +1002,7 @@ public partial class _Service : System.Web.UI.Page
         catch (Exception ex)
         {
             Response.Write("Error: " + ex.Message.ToString());
-            objLog.C2030_LogParam(Logger.LogLevel.Error, "Error:", ex.ToString());
+            objLog.C2030_LogParam(Logger.LogLevel.LOG_LEVEL_LOW, "Error:", ex.ToString());
         }
         finally
         {

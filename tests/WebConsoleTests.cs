@@ -1,0 +1,125 @@
+using System;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using Microsoft.Win32;
+using Xunit;
+
+public class WebConsoleTests
+{
+    public WebConsoleTests()
+    {
+        TestRequest.Start();
+    }
+
+    static string Hex(byte[] bytes) => string.Concat(bytes.Select(b => b.ToString("X2")));
+
+    static byte[] Bytes(string hex) => Enumerable.Range(0, hex.Length / 2).Select(i => Convert.ToByte(hex.Substring(i * 2, 2), 16)).ToArray();
+
+    /// <summary>
+    /// What a client does: asks for the public key, RSA-encrypts the user name and password with it
+    /// and sends them back in hex.
+    /// </summary>
+    static string LogIn(string user, string password, string machine)
+    {
+        string[] answer = new Encryption().C5010_GetPublicKey().Split(new[] { "|||" }, StringSplitOptions.None);
+        string[] key = answer[0].Split(',');
+        using (var rsa = new RSACryptoServiceProvider())
+        {
+            rsa.ImportParameters(new RSAParameters { Exponent = Bytes(key[0]), Modulus = Bytes(key[1]) });
+            return new Encryption().C5020_ValidateUser(Hex(rsa.Encrypt(Encoding.UTF8.GetBytes(user), false)),
+                Hex(rsa.Encrypt(Encoding.UTF8.GetBytes(password), false)), machine, answer[1]);
+        }
+    }
+
+    [Fact]
+    public void LoginGivesAKeyThatOnlyItsMachinePasses()
+    {
+        string key = LogIn("WEBADMIN", "Console-2026", "WEB-01");
+        Assert.True(key.All(char.IsDigit), key);
+        Assert.True(new Encryption().C5030_ValidateKey(key, "WEB-01"));
+        Assert.False(new Encryption().C5030_ValidateKey(key, "WEB-02"));
+        Assert.False(new Encryption().C5030_ValidateKey("123456", "WEB-01"));
+        Assert.Equal("Invalid User", LogIn("webadmin", "console-2026", "WEB-01"));
+    }
+
+    [Fact]
+    public void DatesAreFormattedForDisplay()
+    {
+        var functions = new Functions();
+        var date = new DateTime(2026, 3, 7, 9, 5, 4);
+        Assert.Equal("7 Mar 2026 09:05", functions.L1140_FormatDate(date));
+        Assert.Equal("7 Mar 2026 09:05:04", functions.L1140_FormatDate(date, Global.gk_szDateFormat1));
+        Assert.Equal("7 Mar 2026 09:05", functions.L1140_FormatDate("03/07/2026 09:05", Global.gk_szDateFormatDefault, Global.gk_szArchivedJobDateFormat));
+        Assert.Equal("", functions.L1140_FormatDate(DBNull.Value));
+        Assert.Equal("soon", functions.L1140_FormatDate("soon"));
+    }
+
+    [Fact]
+    public void DatesAreSavedInIsoForm()
+    {
+        var functions = new Functions();
+        Assert.Equal("2026-03-07T09:05:04", functions.L2080_FormatDateForSaving("7 Mar 2026 09:05:04"));
+        Assert.Equal("2026-03-07T09:05:00", functions.L2080_FormatDateForSaving("7 Mar 2026 09:05"));
+        Assert.Equal("2026-03-07T09:05:04", functions.L2080_FormatDateForSaving("2026-03-07T09:05:04"));
+        Assert.Equal("2026-03-07T09:05:04", functions.L2080_FormatDateForSaving(new DateTime(2026, 3, 7, 9, 5, 4).ToString()));
+        Assert.Equal("never", functions.L2080_FormatDateForSaving("never"));
+    }
+
+    [Fact]
+    public void StatusCodesGetTheirText()
+    {
+        var functions = new Functions();
+        Assert.Equal(Global.C_JOB_STATUS_HELD_TXT, functions.L1120_GetStatus("8"));
+        Assert.Equal(Global.C_JOB_STATUS_DEPENDENCY_TXT, functions.L1120_GetStatus("99"));
+        Assert.Equal("", functions.L1120_GetStatus("42"));
+        Assert.Equal("", functions.L1120_GetStatus("held"));
+    }
+
+    [Fact]
+    public void JobFilterReadsItsXml()
+    {
+        JobFilter filter = JobFilter.FromXmlString(
+            "<JobFilter><JobMask JobName=\"NIGHT*\" JobClass=\"\" /><JobStatusMask><Status id=\"1\" status_id=\"8\" selected=\"true\" /></JobStatusMask>" +
+            "<DateMask ShowAllJobs=\"true\" StartTime=\"08:00\" /></JobFilter>");
+        Assert.Equal("NIGHT*", filter.JobMasks.JobName);
+        Assert.Equal("8", filter.JobStatusMasks.StatusList.Single().status_id);
+        Assert.Equal("true", filter.DateMasks.ShowAllJobs);
+        Assert.Null(filter.QueueEngineMasks);
+        Assert.ThrowsAny<InvalidOperationException>(() => JobFilter.FromXmlString("<Other />"));
+    }
+
+    [Fact]
+    public void EscapeHelpersQuoteForJsonSqlAndHtml()
+    {
+        var functions = new Functions();
+        Assert.Equal("a\\\\b \"\"q\"\"<br />c", functions.L1000_EscapeJsonString(" a\\b \"q\"\r\nc\0tail"));
+        Assert.Equal("O''Neil", functions.L1000_EscapeSQLString("O'Neil"));
+        Assert.Equal("&quotes&x&quotes&", functions.L1000_ReplaceDoubleQuote("\"x\""));
+        Assert.Null(functions.L1000_EscapeJsonString(null));
+    }
+
+    [Fact]
+    public void ConnectionStringKeepsDsnUserAndPasswordFromTheRegistry()
+    {
+        using (RegistryKey key = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Pelvatra\\SchedulingEngine"))
+            key.SetValue("ODBC_DATASOURCE", "DSN=AJS;SERVER=127.0.0.1;UID=ajs;DATABASE=ajs;PWD=secret");
+        try
+        {
+            Assert.Equal("DSN=AJS;UID=ajs;PWD=secret;", new RegistryReading().C4010_GetConnectionString());
+        }
+        finally
+        {
+            Registry.CurrentUser.DeleteSubKeyTree("SOFTWARE\\Pelvatra");
+        }
+    }
+
+    [Fact]
+    public void AuditLogReachesTheAuditLibraryAndFailsWithoutSqlServer()
+    {
+        var audit = new AUDIT_LOG();
+        Assert.False(audit.L600_ParseJsonStringToAudit("{\"machine\":\"WEB-01\",\"user\":\"webadmin\",\"logoff_seconds\":{\"old_value\":600,\"new_value\":900}}", "url_access"));
+        Assert.Equal("server=127.0.0.1;database=AJS_AUDIT;User Id=sa;Password=Console-2026;",
+            LANRIMEX.GARMETO_ARGENT_JOB_SCHEDULER_AUDIT_SOLVIRIA.GetConnectionString());
+    }
+}
