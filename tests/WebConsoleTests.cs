@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Text;
 using Microsoft.Win32;
 using Xunit;
 
@@ -12,10 +10,6 @@ public class WebConsoleTests
         TestRequest.Start();
     }
 
-    static string Hex(byte[] bytes) => string.Concat(bytes.Select(b => b.ToString("X2")));
-
-    static byte[] Bytes(string hex) => Enumerable.Range(0, hex.Length / 2).Select(i => Convert.ToByte(hex.Substring(i * 2, 2), 16)).ToArray();
-
     /// <summary>
     /// What a client does: asks for the public key, RSA-encrypts the user name and password with it
     /// and sends them back in hex.
@@ -23,13 +17,7 @@ public class WebConsoleTests
     static string LogIn(string user, string password, string machine)
     {
         string[] answer = new Encryption().C5010_GetPublicKey().Split(new[] { "|||" }, StringSplitOptions.None);
-        string[] key = answer[0].Split(',');
-        using (var rsa = new RSACryptoServiceProvider())
-        {
-            rsa.ImportParameters(new RSAParameters { Exponent = Bytes(key[0]), Modulus = Bytes(key[1]) });
-            return new Encryption().C5020_ValidateUser(Hex(rsa.Encrypt(Encoding.UTF8.GetBytes(user), false)),
-                Hex(rsa.Encrypt(Encoding.UTF8.GetBytes(password), false)), machine, answer[1]);
-        }
+        return new Encryption().C5020_ValidateUser(RsaClient.Encrypt(answer[0], user), RsaClient.Encrypt(answer[0], password), machine, answer[1]);
     }
 
     [Fact]
