@@ -1,7 +1,8 @@
 // Stand-in for SQL Server Compact (System.Data.SqlServerCe and its EF provider
 // System.Data.Entity.SqlServerCompact), a Windows engine that can't be had on these machines.
-// Only the members the CYSABEX backend calls: opening a connection or creating a database fails
-// with a SqlCeException, so the backend runs to its own error handling.
+// Only the members the CYSABEX backend and EF call: the provider factory hands out connections,
+// and opening one or creating a database fails with a SqlCeException, so the backend runs to its
+// own error handling.
 using System.Data.Common;
 using System.Data.Entity.Core.Common;
 using System.Data.SqlServerCe;
@@ -21,24 +22,51 @@ namespace System.Data.SqlServerCe
         }
     }
 
-    public class SqlCeConnection : IDisposable
+    public class SqlCeConnection : DbConnection
     {
+        public SqlCeConnection()
+        {
+        }
+
         public SqlCeConnection(string connectionString)
         {
+            ConnectionString = connectionString;
         }
 
-        public void Open()
+        public override string ConnectionString { get; set; }
+        public override string Database => string.Empty;
+        public override string DataSource => string.Empty;
+        public override string ServerVersion => throw SqlCeException.NotInstalled();
+        public override ConnectionState State => ConnectionState.Closed;
+        protected override DbProviderFactory DbProviderFactory => new SqlCeProviderFactory();
+
+        public override void Open()
         {
             throw SqlCeException.NotInstalled();
         }
 
-        public DataTable GetSchema(string collectionName, string[] restrictionValues)
+        public override void Close()
+        {
+        }
+
+        public override void ChangeDatabase(string databaseName)
         {
             throw SqlCeException.NotInstalled();
         }
 
-        public void Dispose()
+        protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
         {
+            throw SqlCeException.NotInstalled();
+        }
+
+        protected override DbCommand CreateDbCommand()
+        {
+            throw SqlCeException.NotInstalled();
+        }
+
+        public override DataTable GetSchema(string collectionName, string[] restrictionValues)
+        {
+            throw SqlCeException.NotInstalled();
         }
     }
 
@@ -72,6 +100,10 @@ namespace System.Data.SqlServerCe
 
     public class SqlCeProviderFactory : DbProviderFactory
     {
+        public override DbConnection CreateConnection()
+        {
+            return new SqlCeConnection();
+        }
     }
 }
 

@@ -10,7 +10,7 @@ using System.Runtime.InteropServices;
 
 namespace ajs_AOLib
 {
-    public enum g_enumIADRight { EIR_EDIT = 2, EIR_RUN = 4 }
+    public enum g_enumIADRight { EIR_EDIT = 3, EIR_RUN = 4 }
 
     internal static class CommandLog
     {

@@ -103,6 +103,25 @@ public class WebConsoleTests
     }
 
     [Fact]
+    public void QueueEngineRightsDecideWhichEnginesTheUserMayListActOnAndDelete()
+    {
+        using (RegistryKey key = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Pelvatra\\SchedulingEngine\\GUI"))
+            key.SetValue("AQE_SERVERS", new[] { "QE_DENIED", "QE_FULL", "QE_READ", "QE_RUN" }, RegistryValueKind.MultiString);
+        try
+        {
+            var functions = new Functions();
+            string rights = "QE_DENIED||1,QE_READ||2,QE_FULL||3,QE_RUN||4";
+            Assert.Equal(" QE IN ('QE_FULL','QE_READ','QE_RUN')   ", functions.L2022_GetAllAllowedQueueEngineList("3", rights, "QE", "", null, false, false, false));
+            Assert.Equal(" QE IN ('QE_FULL','QE_RUN')   ", functions.L2022_GetAllAllowedQueueEngineList("3", rights, "QE", "", null, true, false, false));
+            Assert.Equal(" QE IN ('QE_FULL')   ", functions.L2022_GetAllAllowedQueueEngineList("3", rights, "QE", "", null, true, false, true));
+        }
+        finally
+        {
+            Registry.CurrentUser.DeleteSubKeyTree("SOFTWARE\\Pelvatra");
+        }
+    }
+
+    [Fact]
     public void AuditLogReachesTheAuditLibraryAndFailsWithoutSqlServer()
     {
         var audit = new AUDIT_LOG();

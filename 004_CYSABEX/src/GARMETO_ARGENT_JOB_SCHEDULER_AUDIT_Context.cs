@@ -50,6 +50,8 @@ namespace CYSABEX
             // The table name passed here must equal the one used by the audit table preparation
             // class.
             PrepareAuditModelBuilder(modelBuilder, "GARMETO_ARGENT_JOB_SCHEDULER_AUDIT_AUDIT");
+            // The compact engine has no datetime2: datetime, as the creation script declares it.
+            modelBuilder.Entity<GARMETO_ARGENT_JOB_SCHEDULER_AUDITAuditTable>().Property(c => c.event_time_utc).HasColumnType("datetime");
         }
     }
 
@@ -65,6 +67,8 @@ namespace CYSABEX
             SetExecutionStrategy("System.Data.SqlServerCe.4.0", () => new DefaultExecutionStrategy());
             SetProviderFactory("System.Data.SqlServerCe.4.0", new SqlCeProviderFactory());
             SetProviderServices("System.Data.SqlServerCe.4.0", System.Data.Entity.SqlServerCompact.SqlCeProviderServices.Instance);
+            // Contexts built from a connection string get a compact connection, not SqlClient's.
+            SetDefaultConnectionFactory(new SqlCeConnectionFactory("System.Data.SqlServerCe.4.0"));
         }
     }
 }

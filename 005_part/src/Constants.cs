@@ -21,11 +21,15 @@ public enum SERVER_TYPES
 }
 
 /// <summary>
-/// Access right of a user on a scheduling or queue engine, lowest first.
+/// Access right of a user on a scheduling or queue engine, as the request's se_right and
+/// qe_rights codes give it: 1 denied, 2 read-only, 3 full, 4 execute-only.
 /// </summary>
-public enum DbAccessRight { DENIED = 0, VIEW = 1, READ_WRITE = 2, CONTROL = 3 }
+public enum DbAccessRight { DENIED = 1, VIEW = 2, READ_WRITE = 3, CONTROL = 4 }
 
-public enum PelvatraJobStatus { RUNNING = Global.C_JOB_STATUS_RUNNING_2 }
+/// <summary>
+/// The status a job holds while it is open in the job editor (GET_JOB_ATTRIBUTES sets it).
+/// </summary>
+public enum PelvatraJobStatus { RUNNING = Global.C_JOB_STATUS_GUI_EDITING_13 }
 
 public enum PelvatraJobQessPlatform { PELVATRA_JOB_QESS_UNKNOWN_TYPE = Global.gk_iServerTypeUnspecified }
 
@@ -57,12 +61,14 @@ public enum EJobStatus
 }
 
 /// <summary>
-/// Run states of a job's history entries, as the job filter's status mask selects them.
+/// Run states of a job's history entries, as the job filter's status mask selects them; L1190
+/// writes the same codes as numbers.
 /// </summary>
 public enum JobRunStatus
 {
-    Inactive, Queued, Starting, Running, Success, SuccessWith5, Failure, KilledRemotely, Terminated,
-    Restart, MaxReached, Added, Waiting, InDoubt, Expired, Deactivated, WaitDependency
+    Inactive = 0, Queued = 1, Starting = 2, Running = 3, Success = 4, SuccessWith5 = 5, Failure = 6, KilledRemotely = 7,
+    Deactivated = 8, Terminated = 9, Restart = 10, MaxReached = 11, Added = 12, Waiting = 13, InDoubt = 14, Expired = 15,
+    WaitDependency = 99
 }
 
 namespace VALNEVO.PELVATRA.SCHEDULER.WEB.Constant

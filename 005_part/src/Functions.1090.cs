@@ -25,7 +25,8 @@ public partial class Functions
         {
             JobFilter objJobFilter = JobFilter.FromXmlString(IN_szFilter);
             string szAllowedQEList = L2022_GetAllAllowedQueueEngineList(IN_szSERight, IN_szQERights, "QUEUE_ENGINE", "QUEUES", objJobFilter, false, true, false);
-            szResult = JsonConvert.SerializeObject(L1080_GetScheduleEngineJobs(IN_szJobName, szAllowedQEList, objJobFilter, IN_szSortBy, IN_szSortOrder));
+            // No allowed queue engine gives no jobs, as L1070 and L1110 do.
+            szResult = string.IsNullOrEmpty(szAllowedQEList) ? "[]" : JsonConvert.SerializeObject(L1080_GetScheduleEngineJobs(IN_szJobName, szAllowedQEList, objJobFilter, IN_szSortBy, IN_szSortOrder));
         }
         catch (Exception ex)
         {

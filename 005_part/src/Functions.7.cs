@@ -140,7 +140,7 @@ public partial class Functions
                             }
                         }
 
-                        // With IN_bRight false, only a right equal to 1 lets the engine in. With
+                        // With IN_bRight false, every right but 1 (denied) lets the engine in. With
                         // IN_bRight true, RUN or EDIT qualifies; for deletes only EDIT does.
                         if (!IN_bRight)
                         {
