@@ -122,6 +122,36 @@ public class WebConsoleTests
     }
 
     [Fact]
+    public void ServerTypesTurnIntoNamesAndBack()
+    {
+        var functions = new Functions();
+        Assert.Equal("SAP", functions.L2200_GetServerTypeOrName(Global.gk_iQEServerTypeSAP.ToString(), true));
+        Assert.Equal("AIX", functions.L2200_GetServerTypeOrName(Global.gk_iQEServerTypeAIX.ToString(), true));
+        Assert.Equal(Global.gk_iQEServerTypeSAP.ToString(), functions.L2200_GetServerTypeOrName("SAP", true));
+        Assert.Equal(Global.gk_iServerTypeSAP.ToString(), functions.L2200_GetServerTypeOrName("sap", false));
+        Assert.Equal("", functions.L2200_GetServerTypeOrName(Global.gk_iQEServerTypeSAP.ToString(), false));
+    }
+
+    [Fact]
+    public void EachQueueLineIsCheckedOnItsOwn()
+    {
+        using (RegistryKey key = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Pelvatra\\SchedulingEngine\\GUI"))
+            key.SetValue("AQE_SERVERS", new[] { "SRV1", "SRV2" }, RegistryValueKind.MultiString);
+        try
+        {
+            var functions = new Functions();
+            string invalid;
+            Assert.True(functions.L2220_ValidateQueue("SRV1\\[DEFAULT]\r\nSRV2", out invalid));
+            Assert.False(functions.L2220_ValidateQueue("SRV1\\[DEFAULT]\r\nSRV3", out invalid));
+            Assert.Equal("SRV3\\*", invalid);
+        }
+        finally
+        {
+            Registry.CurrentUser.DeleteSubKeyTree("SOFTWARE\\Pelvatra");
+        }
+    }
+
+    [Fact]
     public void AuditLogReachesTheAuditLibraryAndFailsWithoutSqlServer()
     {
         var audit = new AUDIT_LOG();

@@ -155,11 +155,13 @@ public partial class Functions
                         if (objJobs.submitting_count != "0")
                         {
                             szJobListBuilder.Append(szDelimiter + "{\"Submitting\":\"" + objJobs.submitting_count + "\"}");
+                            szDelimiter = ",";
                         }
 
                         if (objJobs.over_limit_count != "0")
                         {
                             szJobListBuilder.Append(szDelimiter + "{\"Over Limit\":\"" + objJobs.over_limit_count + "\"}");
+                            szDelimiter = ",";
                         }
 
                         if (objJobs.not_licensed_count != "0")

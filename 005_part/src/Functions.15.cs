@@ -314,7 +314,7 @@ public partial class Functions
                                             // This loop only builds the message listing affected
                                             // templates. The actual rewrite is done by the SQL
                                             // REPLACE statements further down.
-                                            if (szDeduceData.Trim().Split(' ')[5].ToUpper().Equals(szChangedName))
+                                            if (!szDeduceData.Equals("OR") && szDeduceData.Trim().Split(' ')[5].ToUpper().Equals(szChangedName))
                                             {
                                                 szJobMessage = szJobMessage + szJobName + "(Job Template: Job Dependency)<br/>";
                                                 break;

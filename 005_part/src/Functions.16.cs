@@ -501,7 +501,7 @@ public partial class Functions
                     //  Check for duplicate job class name
                     m_sbSQL.Append(" SELECT  Count(1) " + szCRLFString);
                     m_sbSQL.Append(" FROM    [AJS_JOBCLASS] " + szCRLFString);
-                    m_sbSQL.Append(" WHERE   [CLASS] = '" + L1000_EscapeSQLString(IN_szOldJobClassName.Trim()) + "' " + szCRLFString);
+                    m_sbSQL.Append(" WHERE   [CLASS] = '" + L1000_EscapeSQLString(IN_szNewJobClassName.Trim()) + "' " + szCRLFString);
                     m_sbSQL.Append(" AND     [PCKEY] <> " + IN_iPCKey + szCRLFString);
 
                     iCount = Convert.ToInt32(objDBOperation.C1030_GetValue(m_sbSQL.ToString(), out OUT_szError).ToString());

@@ -475,7 +475,7 @@ public partial class Functions
                         }
                         if (!DBNull.Value.Equals(objDr["has_password"]))
                         {
-                            objSb.Append("\"has_password\":" + ((objDr["has_password"].ToString() == "True") ? "false" : "true") + ",");
+                            objSb.Append("\"has_password\":" + ((objDr["has_password"].ToString() == "True") ? "true" : "false") + ",");
                         }
                         else
                         {

@@ -149,7 +149,7 @@ public partial class Functions
                                 // skipped.
                                 foreach (Status objStatus in objJobFilter.JobStatusMasks.StatusList)
                                 {
-                                    if (!string.IsNullOrEmpty(objStatus.id))
+                                    if (!string.IsNullOrEmpty(objStatus.id) && objStatus.selected == "true")
                                     {
                                         if (!string.IsNullOrEmpty(szStatus))
                                         {

@@ -311,11 +311,9 @@ public partial class Functions
                             objSB.Append("\"message\":\"\",");
                         }
 
-                        // The JSON names here follow the order of the appends, not the column
-                        // names. This is what the caller reads.
-                        if (!DBNull.Value.Equals(objRow["end_string"]))
+                        if (!DBNull.Value.Equals(objRow["init_string"]))
                         {
-                            objSB.Append("\"init_string\":\"" + L1000_EscapeJsonString(L1000_ReplaceDoubleQuote(objRow["end_string"].ToString())) + "\",");
+                            objSB.Append("\"init_string\":\"" + L1000_EscapeJsonString(L1000_ReplaceDoubleQuote(objRow["init_string"].ToString())) + "\",");
                         }
                         else
                         {
@@ -331,9 +329,9 @@ public partial class Functions
                             objSB.Append("\"debug_filespec\":\"\",");
                         }
 
-                        if (!DBNull.Value.Equals(objRow["init_string"]))
+                        if (!DBNull.Value.Equals(objRow["end_string"]))
                         {
-                            objSB.Append("\"end_string\":\"" + L1000_EscapeJsonString(L1000_ReplaceDoubleQuote(objRow["init_string"].ToString())) + "\",");
+                            objSB.Append("\"end_string\":\"" + L1000_EscapeJsonString(L1000_ReplaceDoubleQuote(objRow["end_string"].ToString())) + "\",");
                         }
                         else
                         {

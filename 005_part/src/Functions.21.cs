@@ -78,84 +78,81 @@ public partial class Functions
             {
                 if (objData.Tables.Count > 0) 
                 {
+                    sbCategory = new StringBuilder();
+
+                    sbMacroData.Append("{");
+                    sbMacroData.Append("\"open_state\":false,");
                     if (objData.Tables[0].Rows.Count > 0)
                     {
-                        sbCategory = new StringBuilder();
+                        sbMacroData.Append("\"has_macros\":true,");
+                    }
+                    else
+                    {
+                        sbMacroData.Append("\"has_macros\":false,");
+                    }
+                    sbMacroData.Append("\"macro\":[");
 
-                        sbMacroData.Append("{");
-                        sbMacroData.Append("\"open_state\":false,");
-                        if (objData.Tables[0].Rows.Count > 0)
+                    for (i = 0; i < MARCO_CATEGORY.Length; i++)
+                    {
+                        if (i > 0)
                         {
-                            sbMacroData.Append("\"has_macros\":true,");
+                            sbMacroData.Append(",");
                         }
-                        else
+                        
+                        sbMacroData.Append(string.Format("{{\"category\":\"{0}\",\"name\":\"{1}\",\"has_macros\":###HAS_CATEGORY###,\"open_state\":false,\"items\":[", i, MARCO_CATEGORY[i].ToString()));
+                        sbCategory.Length = 0;
+                        DataRow[] rows = objData.Tables[0].Select("category = " + i);
+                        foreach (DataRow row in rows)
                         {
-                            sbMacroData.Append("\"has_macros\":false,");
-                        }
-                        sbMacroData.Append("\"macro\":[");
-
-                        for (i = 0; i < MARCO_CATEGORY.Length; i++)
-                        {
-                            if (i > 0)
+                            if (sbCategory.Length > 0)
                             {
-                                sbMacroData.Append(",");
+                                sbCategory.Append(",");
+                            }
+                            sbCategory.Append("{");
+                            if (!DBNull.Value.Equals(row["pckey"]))
+                            {
+                                sbCategory.Append("\"pckey\":\"" + row["pckey"].ToString() + "\",");
+                            }
+                            if (!DBNull.Value.Equals(row["macro"]))
+                            {
+                                sbCategory.Append("\"name\":\"" + L1000_EscapeJsonString(row["macro"].ToString()) + "\",");
+                            }
+                            else
+                            {
+                                sbCategory.Append("\"name\":\"\",");
+                            }
+                            if (!DBNull.Value.Equals(row["modify_time"]))
+                            {
+                                sbCategory.Append("\"date\":\"" + L1140_FormatDate(row["modify_time"].ToString()) + "\",");
+                            }
+                            else
+                            {
+                                sbCategory.Append("\"date\":\"\",");
+                            }
+                            if (!DBNull.Value.Equals(row["ownername"]))
+                            {
+                                sbCategory.Append("\"owner\":\"" + L1000_EscapeJsonString(row["ownername"].ToString())  + "\",");
+                            }
+                            else
+                            {
+                                sbCategory.Append("\"owner\":\"\",");
+                            }
+                            if (!DBNull.Value.Equals(row["description"]))
+                            {
+                                sbCategory.Append("\"description\":\"" + L1000_EscapeJsonString(L1000_ReplaceDoubleQuote(row["description"].ToString())) + "\"");
+                            }
+                            else
+                            {
+                                sbCategory.Append("\"description\":\"\"");
                             }
                             
-                            sbMacroData.Append(string.Format("{{\"category\":\"{0}\",\"name\":\"{1}\",\"has_macros\":###HAS_CATEGORY###,\"open_state\":false,\"items\":[", i, MARCO_CATEGORY[i].ToString()));
-                            sbCategory.Length = 0;
-                            DataRow[] rows = objData.Tables[0].Select("category = " + i);
-                            foreach (DataRow row in rows)
-                            {
-                                if (sbCategory.Length > 0)
-                                {
-                                    sbCategory.Append(",");
-                                }
-                                sbCategory.Append("{");
-                                if (!DBNull.Value.Equals(row["pckey"]))
-                                {
-                                    sbCategory.Append("\"pckey\":\"" + row["pckey"].ToString() + "\",");
-                                }
-                                if (!DBNull.Value.Equals(row["macro"]))
-                                {
-                                    sbCategory.Append("\"name\":\"" + L1000_EscapeJsonString(row["macro"].ToString()) + "\",");
-                                }
-                                else
-                                {
-                                    sbCategory.Append("\"name\":\"\",");
-                                }
-                                if (!DBNull.Value.Equals(row["modify_time"]))
-                                {
-                                    sbCategory.Append("\"date\":\"" + L1140_FormatDate(row["modify_time"].ToString()) + "\",");
-                                }
-                                else
-                                {
-                                    sbCategory.Append("\"date\":\"\",");
-                                }
-                                if (!DBNull.Value.Equals(row["ownername"]))
-                                {
-                                    sbCategory.Append("\"owner\":\"" + L1000_EscapeJsonString(row["ownername"].ToString())  + "\",");
-                                }
-                                else
-                                {
-                                    sbCategory.Append("\"owner\":\"\",");
-                                }
-                                if (!DBNull.Value.Equals(row["description"]))
-                                {
-                                    sbCategory.Append("\"description\":\"" + L1000_EscapeJsonString(L1000_ReplaceDoubleQuote(row["description"].ToString())) + "\"");
-                                }
-                                else
-                                {
-                                    sbCategory.Append("\"description\":\"\"");
-                                }
-                                
-                                sbCategory.Append("}");
-                            }
-                            sbCategory.Append("]}");
-                            sbMacroData.Append(sbCategory.ToString());
-                            sbMacroData.Replace("###HAS_CATEGORY###", (rows.Length > 0 ? "true" : "false"));
+                            sbCategory.Append("}");
                         }
-                        sbMacroData.Append("]");
+                        sbCategory.Append("]}");
+                        sbMacroData.Append(sbCategory.ToString());
+                        sbMacroData.Replace("###HAS_CATEGORY###", (rows.Length > 0 ? "true" : "false"));
                     }
+                    sbMacroData.Append("]");
                     
                     if (objData.Tables[1].Rows.Count > 0)
                     {

@@ -40,6 +40,8 @@ public partial class Functions
         string strTemp = string.Empty;
         string strSqlOldMacroName = string.Empty;
         string strSqlNewMacroName = string.Empty;
+        // The macro row keeps the full new name; only the reference updates use a trimmed one.
+        string strFullNewMacroName = IN_szNewMacroName;
         OUT_szModifiedTime = string.Empty;
 
         try
@@ -377,7 +379,7 @@ public partial class Functions
                             {
                                 sbSQL.Length = 0;
                                 sbSQL.Append(" UPDATE  [AJS_MACRO]  SET " + strCRLF);
-                                sbSQL.Append("         [macro]         = '" + L1000_EscapeSQLString(IN_szNewMacroName) + "', " + strCRLF);
+                                sbSQL.Append("         [macro]         = '" + L1000_EscapeSQLString(strFullNewMacroName) + "', " + strCRLF);
                                 sbSQL.Append("         [ownername]     = '" + L1000_EscapeSQLString(IN_szOwner) + "', " + strCRLF);
                                 sbSQL.Append("         [modify_time]   = GETDATE() " + strCRLF);
                                 sbSQL.Append(" WHERE   [pckey]         = " + IN_iPCKey + strCRLF);

@@ -145,10 +145,7 @@ public partial class Functions
                 }
                 else if (IN_szNameOrType.ToUpper() == "SAP".ToUpper() || IN_szNameOrType == ((int)SERVER_TYPES.SAP).ToString() || (IN_szNameOrType == ((int)SERVER_TYPES.SAP_QE).ToString() && IN_bIsQEType))
                 {
-                    // Unlike the other platforms, only the plain SAP code is turned back into the
-                    // name here. A SAP_QE code passed with the flag reaches the else branch and
-                    // comes back as the SAP_QE code.
-                    if (IN_szNameOrType == ((int)SERVER_TYPES.SAP).ToString())
+                    if (IN_szNameOrType == ((int)SERVER_TYPES.SAP).ToString() || (IN_szNameOrType == ((int)SERVER_TYPES.SAP_QE).ToString() && IN_bIsQEType))
                     {
                         szQueueEngineOrType = "SAP";
                     }
@@ -325,6 +322,7 @@ public partial class Functions
                     else
                     {
                         szCurrentServerName = szServerQueuePair.Trim();
+                        szCurrentQueueName = string.Empty;
                     }
 
                     if (string.IsNullOrEmpty(szCurrentQueueName))
