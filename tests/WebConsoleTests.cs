@@ -20,6 +20,23 @@ public class WebConsoleTests
         return new Encryption().C5020_ValidateUser(RsaClient.Encrypt(answer[0], user), RsaClient.Encrypt(answer[0], password), machine, answer[1]);
     }
 
+    /// <summary>
+    /// Runs a test with one value set under the scheduler's registry key, then removes the key.
+    /// </summary>
+    static void WithSchedulerRegistryValue(string subKey, string name, object value, Action test)
+    {
+        using (RegistryKey key = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Pelvatra\\SchedulingEngine" + subKey))
+            key.SetValue(name, value);
+        try
+        {
+            test();
+        }
+        finally
+        {
+            Registry.CurrentUser.DeleteSubKeyTree("SOFTWARE\\Pelvatra");
+        }
+    }
+
     [Fact]
     public void LoginGivesAKeyThatOnlyItsMachinePasses()
     {
@@ -90,35 +107,23 @@ public class WebConsoleTests
     [Fact]
     public void ConnectionStringKeepsDsnUserAndPasswordFromTheRegistry()
     {
-        using (RegistryKey key = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Pelvatra\\SchedulingEngine"))
-            key.SetValue("ODBC_DATASOURCE", "DSN=AJS;SERVER=127.0.0.1;UID=ajs;DATABASE=ajs;PWD=secret");
-        try
+        WithSchedulerRegistryValue("", "ODBC_DATASOURCE", "DSN=AJS;SERVER=127.0.0.1;UID=ajs;DATABASE=ajs;PWD=secret", () =>
         {
             Assert.Equal("DSN=AJS;UID=ajs;PWD=secret;", new RegistryReading().C4010_GetConnectionString());
-        }
-        finally
-        {
-            Registry.CurrentUser.DeleteSubKeyTree("SOFTWARE\\Pelvatra");
-        }
+        });
     }
 
     [Fact]
     public void QueueEngineRightsDecideWhichEnginesTheUserMayListActOnAndDelete()
     {
-        using (RegistryKey key = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Pelvatra\\SchedulingEngine\\GUI"))
-            key.SetValue("AQE_SERVERS", new[] { "QE_DENIED", "QE_FULL", "QE_READ", "QE_RUN" }, RegistryValueKind.MultiString);
-        try
+        WithSchedulerRegistryValue("\\GUI", "AQE_SERVERS", new[] { "QE_DENIED", "QE_FULL", "QE_READ", "QE_RUN" }, () =>
         {
             var functions = new Functions();
             string rights = "QE_DENIED||1,QE_READ||2,QE_FULL||3,QE_RUN||4";
             Assert.Equal(" QE IN ('QE_FULL','QE_READ','QE_RUN')   ", functions.L2022_GetAllAllowedQueueEngineList("3", rights, "QE", "", null, false, false, false));
             Assert.Equal(" QE IN ('QE_FULL','QE_RUN')   ", functions.L2022_GetAllAllowedQueueEngineList("3", rights, "QE", "", null, true, false, false));
             Assert.Equal(" QE IN ('QE_FULL')   ", functions.L2022_GetAllAllowedQueueEngineList("3", rights, "QE", "", null, true, false, true));
-        }
-        finally
-        {
-            Registry.CurrentUser.DeleteSubKeyTree("SOFTWARE\\Pelvatra");
-        }
+        });
     }
 
     [Fact]
@@ -135,20 +140,14 @@ public class WebConsoleTests
     [Fact]
     public void EachQueueLineIsCheckedOnItsOwn()
     {
-        using (RegistryKey key = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Pelvatra\\SchedulingEngine\\GUI"))
-            key.SetValue("AQE_SERVERS", new[] { "SRV1", "SRV2" }, RegistryValueKind.MultiString);
-        try
+        WithSchedulerRegistryValue("\\GUI", "AQE_SERVERS", new[] { "SRV1", "SRV2" }, () =>
         {
             var functions = new Functions();
             string invalid;
             Assert.True(functions.L2220_ValidateQueue("SRV1\\[DEFAULT]\r\nSRV2", out invalid));
             Assert.False(functions.L2220_ValidateQueue("SRV1\\[DEFAULT]\r\nSRV3", out invalid));
             Assert.Equal("SRV3\\*", invalid);
-        }
-        finally
-        {
-            Registry.CurrentUser.DeleteSubKeyTree("SOFTWARE\\Pelvatra");
-        }
+        });
     }
 
     [Fact]
