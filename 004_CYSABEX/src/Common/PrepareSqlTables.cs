@@ -134,7 +134,7 @@ namespace CYSABEX.Common
                         {
                             using (SqlCeConnection conn = new SqlCeConnection(connectionString))
                             {
-                                SqlCeCommand cmd = new SqlCeCommand(string.Format("TRUNCATE TABLE {0}", FullSqlTable), conn);
+                                SqlCeCommand cmd = new SqlCeCommand(string.Format("DELETE FROM {0}", FullSqlTable), conn);
                                 conn.Open();
                                 cmd.ExecuteNonQuery();
                             }
