@@ -169,11 +169,13 @@ public class DBOperation
                     {
                         objLog.C2050_LogMSError(Logger.LogLevel.LOG_LEVEL_LOW, OdbcEx, "Error in ODBC connection");
                         OUT_szError = OdbcEx.Message;
+                        throw;
                     }
                     catch (Exception ex)
                     {
                         objLog.C2050_LogMSError(Logger.LogLevel.LOG_LEVEL_LOW, ex, "Error in opening connection");
                         OUT_szError = ex.Message;
+                        throw;
                     }
                     // ExecuteScalar returns the first column of the first row. It gives null when
                     // there are no rows, and DBNull.Value when that cell is NULL.
@@ -219,11 +221,13 @@ public class DBOperation
                     {
                         objLog.C2050_LogMSError(Logger.LogLevel.LOG_LEVEL_LOW, OdbcEx, "Error in ODBC connection");
                         OUT_szError = OdbcEx.Message;
+                        throw;
                     }
                     catch (Exception ex)
                     {
                         objLog.C2050_LogMSError(Logger.LogLevel.LOG_LEVEL_LOW, ex, "Error in opening connection");
                         OUT_szError = ex.Message;
+                        throw;
                     }
 
                     // The count of affected rows is discarded, so a query that matches zero rows
