@@ -55,6 +55,7 @@ public class Encryption : IDisposable
             filename = filename.Replace("-", "");
             filename = filename.Replace(":", "");
             filename = filename.Replace("T", "");
+            filename = filename + Guid.NewGuid().ToString("N");
 
             // Writing the Key Pair into an XML File
             using (objStreamWriter = File.CreateText(szExecutionPath + "\\" + filename + "_PublicPrivateKey.xml"))
@@ -109,6 +110,7 @@ public class Encryption : IDisposable
         string szUsername = string.Empty;
         string szPassword = string.Empty;
         string szEncryptedData = string.Empty;
+        string szKeyFilePath = string.Empty;
 
         // Get the decrypted values
         try
@@ -125,6 +127,7 @@ public class Encryption : IDisposable
             }
 
             
+                szKeyFilePath = szExecutionPath;
                 using (file = new StreamReader(szExecutionPath))
                 {
                     szKeyPair = file.ReadToEnd();
@@ -148,6 +151,19 @@ public class Encryption : IDisposable
         {
             file = null;
             objRSACryptoServiceProvider = null;
+
+            // Remove the key pair file also when decryption did not complete
+            if (!string.IsNullOrEmpty(szKeyFilePath) && File.Exists(szKeyFilePath))
+            {
+                try
+                {
+                    File.Delete(szKeyFilePath);
+                }
+                catch (Exception exDelete)
+                {
+                    objLog.C2050_LogMSError(Logger.LogLevel.LOG_LEVEL_LOW, exDelete, "Error on delete key pair in C5020_ValidateUser");
+                }
+            }
         }
 
         // Validate the user
@@ -531,14 +547,14 @@ public class Encryption : IDisposable
                 }
 
                 szEncryptedValue = "{\\";
-                szEncryptedValue = szEncryptedValue + (ushort)(iKey ^ ENCRYPT_KEY_VALUE);
+                szEncryptedValue = szEncryptedValue + ((ushort)(iKey ^ ENCRYPT_KEY_VALUE)).ToString("000");
                 
 
                 // Encrypt the Account name data
                 for (iCount = 0; iCount < iLength; iCount++)
                 {
                     iChar = cText[iCount];
-                    szEncryptedValue = szEncryptedValue + "\\" + (ushort)(iChar ^ iKey);
+                    szEncryptedValue = szEncryptedValue + "\\" + ((ushort)(iChar ^ iKey)).ToString("000");
                 }
 
                 szEncryptedValue += "}";
