@@ -188,6 +188,7 @@ public partial class Functions
         catch (System.Exception objException)
         {
             objLog.C2050_LogMSError(Logger.LogLevel.LOG_LEVEL_LOW, objException, "Error in L1070_GetQueueEngineJobsAsJson");
+            szJobListBuilder.Length = 0;
 
         }
         finally
