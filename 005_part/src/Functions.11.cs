@@ -377,7 +377,7 @@ public partial class Functions
                 }
 
                 /// Create string jsonObjStr for filter option Dropdown Option Text
-                string jsonObjStr = "{\"pc_key\":" + scheduleType + ",\"rank\":" + strRank + ",\"full_date\":\"" + L1000_EscapeJsonString(strFullDate) +
+                string jsonObjStr = "{\"pc_key\":" + scheduleType + ",\"rank\":" + (strRank == string.Empty ? "null" : strRank) + ",\"full_date\":\"" + L1000_EscapeJsonString(strFullDate) +
                     "\",\"schedule_string\":\"" + L1000_EscapeJsonString(objStringBuilderResult.ToString()) + "\"}";
 
                 output = jsonObjStr;
