@@ -506,7 +506,7 @@ public partial class Functions
             }
             else
             {
-                objXmlNode.SelectSingleNode("start_date").InnerText = L2080_FormatDateForSaving(IN_szStartDate);
+                objXmlNode.SelectSingleNode("start_date").InnerText = L2080_FormatDateForSaving(string.IsNullOrEmpty(IN_szStartDate) ? objXmlNode.SelectSingleNode("start_date").InnerText : IN_szStartDate);
             }
 
             //Set default has end date
@@ -521,7 +521,7 @@ public partial class Functions
             }
             else
             {
-                objXmlNode.SelectSingleNode("end_date").InnerText = L2080_FormatDateForSaving(IN_szEndDate);
+                objXmlNode.SelectSingleNode("end_date").InnerText = L2080_FormatDateForSaving(string.IsNullOrEmpty(IN_szEndDate) ? objXmlNode.SelectSingleNode("end_date").InnerText : IN_szEndDate);
             }
             //Set default ignore year
             if (string.IsNullOrEmpty(objXmlNode.SelectSingleNode("ignore_year").InnerText))
