@@ -525,7 +525,7 @@ public partial class Functions
             strSB = null;
             objDBOp = null;
         }
-        OUT_iNewPCKey = Convert.ToInt32(szPCKey);
+        int.TryParse(szPCKey, out OUT_iNewPCKey);
         if (String.IsNullOrEmpty(OUT_szError))
         {
             blnIsSaved = true;
@@ -637,7 +637,7 @@ public partial class Functions
                                 szUpperCaseCalendarName = szCalendarName.ToUpper();
                                 foreach (DataRow objRow in objDataSet.Tables[0].Rows)
                                 {
-                                    szCalendarList = objRow["name"].ToString();                                    
+                                    szCalendarList = HttpUtility.HtmlEncode(objRow["name"].ToString());
                                     if (!string.IsNullOrEmpty(objRow["include_list"].ToString()))
                                     {
                                         if (objRow["include_list"].ToString().IndexOf(objRow["CALENDAR_NAME"].ToString()) > -1)
@@ -656,7 +656,7 @@ public partial class Functions
                             }
                             if (!string.IsNullOrEmpty(szCalendarDependency))
                             {
-                                szCalendarDependency = "Unable to DELETE object '" + szCalendarName + "' because it is used in following objects:<br />" + szCalendarDependency;
+                                szCalendarDependency = "Unable to DELETE object '" + HttpUtility.HtmlEncode(szCalendarName) + "' because it is used in following objects:<br />" + szCalendarDependency;
                             }
                             if (string.IsNullOrEmpty(szCalendarDependency))
                             {
