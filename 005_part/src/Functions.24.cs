@@ -385,7 +385,7 @@ public partial class Functions
                             {
                                 if (!string.IsNullOrEmpty(_dr["js_when_job_start"].ToString()))
                                 {
-                                    if (_dr["js_when_job_start"].ToString().Equals(strName))
+                                    if (_dr["js_when_job_start"].ToString().ToUpper().Equals(strName))
                                     {
                                         lstDependentJobList.Add("\"" + HttpUtility.JavaScriptStringEncode(strJobName) + " in 'Notify When Job Starts'\"");
                                     }
@@ -397,7 +397,7 @@ public partial class Functions
                             {
                                 if (!string.IsNullOrEmpty(_dr["js_when_job_abend"].ToString()))
                                 {
-                                    if (_dr["js_when_job_abend"].ToString().Equals(strName))
+                                    if (_dr["js_when_job_abend"].ToString().ToUpper().Equals(strName))
                                     {
                                         lstDependentJobList.Add("\"" + HttpUtility.JavaScriptStringEncode(strJobName) + " in 'Notify If Structural Error Happens'\"");
                                     }
