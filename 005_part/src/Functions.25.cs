@@ -466,7 +466,7 @@ using System.Linq;
                                         //insertedPckeys in same order as original 
                                         dsData.Tables[0].DefaultView.Sort = "pckey ASC";
                                         
-                                        foreach (DataRow dr in dsData.Tables[0].Rows)
+                                        foreach (DataRowView dr in dsData.Tables[0].DefaultView)
                                         {
                                             LstNewJobClassPckeys.Add(dr["pckey"].ToString());
                                             #region  Insert Job Schedule
@@ -484,7 +484,10 @@ using System.Linq;
                                             sbQuery.Append("   S.[advanced_calendaring], S.[has_start_date], S.[start_date], S.[has_end_date], S.[end_date], S.[ignore_year], " + szNewLine);
                                             sbQuery.Append("   S.[repeat], S.[repetition], S.[repetition_unit], S.[until_option], S.[end_time], S.[duration_hour], S.[duration_minute] " + szNewLine);
                                             sbQuery.Append(" FROM   \tAJS_JOB_SCHEDULE S" + szNewLine);
-                                            sbQuery.Append(" WHERE\tS.[jobpckey]  = '" + LstPckeys[i].ToString() + "' ) " + szNewLine);
+                                            sbQuery.Append(" WHERE\tS.[jobpckey] IN ( SELECT O.[pckey] FROM [AJS_JOB_TEMPLATE] O, [AJS_JOB_TEMPLATE] N " + szNewLine);
+                                            sbQuery.Append("   WHERE N.[pckey] = '" + dr["pckey"].ToString() + "' " + szNewLine);
+                                            sbQuery.Append("   AND N.[name] = '" + L1000_EscapeSQLString(IN_szNewJobClassName) + "_' + O.[name] " + szNewLine);
+                                            sbQuery.Append("   AND O.[pckey] in (" + string.Join(",", LstPckeys.ToArray()) + ") ) ) " + szNewLine);
                                             i++;
 
                                             #endregion Insert Job Schedule
