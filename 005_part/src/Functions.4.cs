@@ -286,6 +286,7 @@ public partial class Functions
             {
                 szSQLJW.Append(" WHERE " + szTempAdditionalWhere.Trim());
             }
+            szSQLJW.Append(szCRLF + " ORDER BY NAME ASC");
             objLog.C2030_LogParam(Logger.LogLevel.LOG_LEVEL_DEBUG, "szSQLJW4", szSQLJW.ToString());
             ds = objOPJW.C1010_GetData(szSQLJW.ToString(), out szError);
 
@@ -341,9 +342,8 @@ public partial class Functions
                     {
                         if (varJobDict.ContainsKey(szLastJobName))
                         {
-                            DateTime runTime = Convert.ToDateTime(objJob.run_time);
-                            DateTime tempTime = Convert.ToDateTime(varJobDict[szLastJobName]);
-                            if (tempTime >= runTime)
+                            if (!string.IsNullOrEmpty(objJob.run_time) && !string.IsNullOrEmpty(varJobDict[szLastJobName]) &&
+                                Convert.ToDateTime(varJobDict[szLastJobName]) >= Convert.ToDateTime(objJob.run_time))
                             {
                                 Predicate<Job> condition1 = condition;
                                 if (condition1 == null)
