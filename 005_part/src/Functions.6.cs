@@ -372,6 +372,10 @@ public partial class Functions
             {
                 szsqlCmd.Append("   WHERE " + szCondition);
             }
+            else
+            {
+                szsqlCmd.Append("   WHERE 1 = 1 ");
+            }
 
             if (IN_szStatus == "99")
             {
