@@ -271,13 +271,13 @@ public partial class Functions
         //Only escape basic strings like " '  < >
         string x_szData = IN_szData;
 
-        if (x_szData != null && String.IsNullOrEmpty(x_szData))
+        if (x_szData != null && !String.IsNullOrEmpty(x_szData))
         {
+            x_szData = x_szData.Replace("&", "&amp;"); //Escaped first so the escapes created below are not escaped again
             x_szData = x_szData.Replace("\"", "&quot;");
             x_szData = x_szData.Replace("\'", "&apos;");
             x_szData = x_szData.Replace("<", "&lt;");
             x_szData = x_szData.Replace(">", "&gt;");
-            x_szData = x_szData.Replace("&", "&amp"); //If to be used the second one should escape firt by the rules vefore to not ecape created escapes
         }
 
         
@@ -669,7 +669,7 @@ public partial class Functions
                     {                        
                         foreach (System.Data.DataRow dr in dsJobstemplates.Tables[0].Rows)
                         {
-                            if ((!String.IsNullOrEmpty(dr["TEMPLATE_PCKEY"].ToString())) && (!String.IsNullOrEmpty(dr["TEMPLATE"].ToString())))
+                            if ((!String.IsNullOrEmpty(dr["TEMPLATE_PCKEY"].ToString())) && (!String.IsNullOrEmpty(dr["TEMPLATE"].ToString())) && dr["CLASS_PCKEY"].ToString() == IN_iJobClassPCKey.ToString())
                             {
                                 if (jsonItems.Length > 0)
                                 {
