@@ -489,7 +489,7 @@ public partial class Functions
                 arrstrNewLineSeparatedContent = new string[0];
                 if (string.IsNullOrEmpty(strALERT))
                 {
-                    strALERT = strAlert;
+                    strALERT = strAlert.ToUpper();
                 }
                 foreach (DataRow drInDNA in dsResult.Tables[1].Rows)
                 {                    
@@ -502,7 +502,7 @@ public partial class Functions
                             strLine = strNAString;
                             arrstrSpaceSeparatedContent = new string[0];
                             arrstrSpaceSeparatedContent = strLine.Trim().Split(' ');
-                            if (strLine.Trim().Split(' ')[0].Equals(strALERT))
+                            if (strLine.Trim().Split(' ')[0].ToUpper().Equals(strALERT))
                             {
                                 arrstrSpaceSeparatedContent[0] = IN_szNewAlertName;
                                 iResult++;
