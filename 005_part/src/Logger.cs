@@ -304,10 +304,17 @@ public class Logger
             //Incase of Exception while logging, log it to another file instead
             string szFilepathError = LogFolderPath + "/LOG_ERROR_" + DateTime.Now.ToString(LogRenameDateFormat) + ".TXT";
             // LogFolderPath is already absolute, so Path.Combine returns it unchanged.
-            using (StreamWriter sw = File.CreateText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, szFilepathError)))
+            try
             {
-                sw.WriteLine(ex.ToString());
-                sw.WriteLine("Actual Log: " + IN_szMessage);
+                using (StreamWriter sw = File.CreateText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, szFilepathError)))
+                {
+                    sw.WriteLine(ex.ToString());
+                    sw.WriteLine("Actual Log: " + IN_szMessage);
+                }
+            }
+            catch (Exception)
+            {
+                // Logging must never break the caller; the entry is dropped.
             }
         }
     }
