@@ -367,17 +367,17 @@ public class RegistryReading
             szArrayRegValues = szConnectionString.Split(';');
             for (int i = 0; i < szArrayRegValues.Length; i++)
             {
-                if (szArrayRegValues[i].IndexOf("DSN=") >= 0)
+                if (szArrayRegValues[i].IndexOf("DSN=", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     szDSNString = szArrayRegValues[i];
                     objLog.C2030_LogParam(Logger.LogLevel.LOG_LEVEL_DEBUG, "DSN", szDSNString);
                 }
-                else if (szArrayRegValues[i].IndexOf("UID=") >= 0)
+                else if (szArrayRegValues[i].IndexOf("UID=", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     szUser = szArrayRegValues[i];
                     objLog.C2030_LogParam(Logger.LogLevel.LOG_LEVEL_DEBUG, "User", szUser);
                 }
-                else if (szArrayRegValues[i].IndexOf("PWD=") >= 0)
+                else if (szArrayRegValues[i].IndexOf("PWD=", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     string szRegEncryptValue; //encrypt value                       
                     szRegEncryptValue = szArrayRegValues[i];
