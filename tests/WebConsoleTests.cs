@@ -46,6 +46,11 @@ public class WebConsoleTests
         Assert.False(new Encryption().C5030_ValidateKey(key, "WEB-02"));
         Assert.False(new Encryption().C5030_ValidateKey("123456", "WEB-01"));
         Assert.Equal("Invalid User", LogIn("webadmin", "console-2026", "WEB-01"));
+
+        // Two clients asking for a key at the same moment each keep their own key pair.
+        string[] first = new Encryption().C5010_GetPublicKey().Split(new[] { "|||" }, StringSplitOptions.None);
+        Assert.True(LogIn("WEBADMIN", "Console-2026", "WEB-01").All(char.IsDigit));
+        Assert.True(new Encryption().C5020_ValidateUser(RsaClient.Encrypt(first[0], "WEBADMIN"), RsaClient.Encrypt(first[0], "Console-2026"), "WEB-01", first[1]).All(char.IsDigit));
     }
 
     [Fact]
@@ -148,6 +153,19 @@ public class WebConsoleTests
             Assert.False(functions.L2220_ValidateQueue("SRV1\\[DEFAULT]\r\nSRV3", out invalid));
             Assert.Equal("SRV3\\*", invalid);
         });
+    }
+
+    [Fact]
+    public void WithoutTheSchedulerDatabaseActionsReturnFalseWithTheCause()
+    {
+        var functions = new Functions();
+        int key;
+        string modified, error;
+        Assert.False(functions.L2420_RenameCalendarDefinition(1, "MONTH_END", out modified, out error));
+        Assert.Equal("The ConnectionString property has not been initialized.", error);
+        Assert.False(functions.L2100_SaveAlertDefinition("", "webadmin", out key, out modified, out error));
+        Assert.False(functions.L2380_SaveCalendarDefinition("", "webadmin", out key, out modified, out error));
+        Assert.Equal("Root element is missing.", error);
     }
 
     [Fact]
