@@ -29,7 +29,7 @@ public partial class Functions
     OUT_szError = String.Empty;
     string strAlert = String.Empty;
     string strALERT = String.Empty;
-    string strRowILOVEEARTH = String.Empty;
+    string strDependentObjectName = String.Empty;
     string strDependencyAlert = String.Empty;
     string strLine = String.Empty;
 
@@ -64,7 +64,7 @@ public partial class Functions
                         strALERT = strAlert.ToUpper();
                         foreach (DataRow drInIL0VEETH in dsResult.Tables[0].Rows)
                         {
-                            strRowILOVEEARTH = HttpUtility.HtmlEncode(drInIL0VEETH["NAME"].ToString());
+                            strDependentObjectName = HttpUtility.HtmlEncode(drInIL0VEETH["NAME"].ToString());
                             if (!String.IsNullOrEmpty(drInIL0VEETH["exit_code_handling"].ToString()))
                             {
                                 arrstrSlicedString = drInIL0VEETH["exit_code_handling"].ToString().Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
@@ -82,7 +82,7 @@ public partial class Functions
                                 }
                                 if (iResult > 0)
                                 {
-                                    strDependencyAlert = strDependencyAlert + strRowILOVEEARTH + "(Job Template: Exit code handling)<br/>";
+                                    strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Exit code handling)<br/>";
                                     iResult = 0;
                                 }
                             }
@@ -90,14 +90,14 @@ public partial class Functions
                             {
                                 if (drInIL0VEETH["alert_when_job_start"].ToString().Equals(drInIL0VEETH["ALERT_NAME"].ToString()))
                                 {
-                                    strDependencyAlert = strDependencyAlert + strRowILOVEEARTH + "(Job Template: Notify when Job starts)<br />";
+                                    strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify when Job starts)<br />";
                                 }
                             }
                             if (!String.IsNullOrEmpty(drInIL0VEETH["alert_when_job_abend"].ToString()))
                             {
                                 if (drInIL0VEETH["alert_when_job_abend"].ToString().Equals(drInIL0VEETH["ALERT_NAME"].ToString()))
                                 {
-                                    strDependencyAlert = strDependencyAlert + strRowILOVEEARTH + "(Job Template: Notify if structural error happens)<br />";
+                                    strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify if structural error happens)<br />";
                                 }
                             }
                             if (!String.IsNullOrEmpty(drInIL0VEETH["alert_when_runs_over_limit"].ToString()))
@@ -109,7 +109,7 @@ public partial class Functions
                                     arrstrSpaceSeparatedContent1[iLoop] = arrstrSpaceSeparatedContent1[iLoop].Trim();
                                     if (arrstrSpaceSeparatedContent1[iLoop].ToString().Equals(drInIL0VEETH["ALERT_NAME"].ToString()))
                                     {
-                                        strDependencyAlert = strDependencyAlert + strRowILOVEEARTH + "(Job Template: Notify if Job runs more than x hours x minutes)<br />";
+                                        strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify if Job runs more than x hours x minutes)<br />";
                                         break;
                                     }
                                 }                                
@@ -123,7 +123,7 @@ public partial class Functions
                                     arrstrSpaceSeparatedContent1[iLoop] = arrstrSpaceSeparatedContent1[iLoop].Trim();
                                     if (arrstrSpaceSeparatedContent1[iLoop].ToString().Equals(drInIL0VEETH["ALERT_NAME"].ToString()))
                                     {
-                                        strDependencyAlert = strDependencyAlert + strRowILOVEEARTH + "(Job Template: Notify if Job is late more than x hours x minutes)<br />";
+                                        strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify if Job is late more than x hours x minutes)<br />";
                                         break;
                                     }
                                 }  
@@ -137,7 +137,7 @@ public partial class Functions
                                     arrstrSpaceSeparatedContent1[iLoop] = arrstrSpaceSeparatedContent1[iLoop].Trim();
                                     if (arrstrSpaceSeparatedContent1[iLoop].ToString().Equals(drInIL0VEETH["ALERT_NAME"].ToString()))
                                     {
-                                        strDependencyAlert = strDependencyAlert + strRowILOVEEARTH + "(Job Template: Notify if Job has not started by time)<br />";
+                                        strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify if Job has not started by time)<br />";
                                         break;
                                     }
                                 }  
@@ -151,7 +151,7 @@ public partial class Functions
                                     arrstrSpaceSeparatedContent1[iLoop] = arrstrSpaceSeparatedContent1[iLoop].Trim();
                                     if (arrstrSpaceSeparatedContent1[iLoop].ToString().Equals(drInIL0VEETH["ALERT_NAME"].ToString()))
                                     {
-                                        strDependencyAlert = strDependencyAlert + strRowILOVEEARTH + "(Job Template: Notify if Job has not ended by time)<br />";
+                                        strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify if Job has not ended by time)<br />";
                                         break;
                                     }
                                 }  
@@ -168,7 +168,7 @@ public partial class Functions
                         }
                         foreach (DataRow drInDNA in dsResult.Tables[1].Rows)
                         {                
-                            strRowILOVEEARTH = HttpUtility.HtmlEncode(drInDNA["MACRO"].ToString());
+                            strDependentObjectName = HttpUtility.HtmlEncode(drInDNA["MACRO"].ToString());
                             if (!String.IsNullOrEmpty(drInDNA["DEFINITION"].ToString()))
                             {
                                 arrstrSpaceSeparatedContent = drInDNA["DEFINITION"].ToString().Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
@@ -177,7 +177,7 @@ public partial class Functions
                                     strLine = strSlicedString;
                                     if (strLine.Trim().Split(' ')[0].ToUpper().Equals(strALERT))
                                     {
-                                        strDependencyAlert = strDependencyAlert + strRowILOVEEARTH + "(Macro: Alert)<br />";
+                                        strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Macro: Alert)<br />";
                                         break;
                                     }
                                 }// end of foreach
@@ -349,7 +349,7 @@ public partial class Functions
     OUT_szError = String.Empty;
     string strAlert = String.Empty;
     string strALERT = String.Empty;
-    string strRowILOVEEARTH = String.Empty;
+    string strDependentObjectName = String.Empty;
     string strDependencyAlert = String.Empty;
     string strListOfJobsAndMacros = String.Empty;
     string strLine = String.Empty;
@@ -390,7 +390,7 @@ public partial class Functions
                 strALERT = strAlert.ToUpper();
                 foreach (DataRow drInDNA in dsResult.Tables[0].Rows)
                 {
-                    strRowILOVEEARTH = HttpUtility.HtmlEncode(drInDNA["NAME"].ToString());
+                    strDependentObjectName = HttpUtility.HtmlEncode(drInDNA["NAME"].ToString());
                     if (!String.IsNullOrEmpty(drInDNA["exit_code_handling"].ToString()))
                     {
                         arrstrNewLineSeparatedContent = drInDNA["exit_code_handling"].ToString().Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
@@ -408,7 +408,7 @@ public partial class Functions
                         }
                         if (iCount > 0)
                         {
-                            strDependencyAlert = strDependencyAlert + strRowILOVEEARTH + "(Job Template: Exit code handling)<br/>";
+                            strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Exit code handling)<br/>";
                             iCount = 0;
                         }
                     }
@@ -416,14 +416,14 @@ public partial class Functions
                     {
                         if (drInDNA["alert_when_job_start"].ToString().Equals(drInDNA["ALERT_NAME"].ToString()))
                         {
-                            strDependencyAlert = strDependencyAlert + strRowILOVEEARTH + "(Job Template: Notify when Job starts)<br />";
+                            strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify when Job starts)<br />";
                         }
                     }
                     if (!String.IsNullOrEmpty(drInDNA["alert_when_job_abend"].ToString()))
                     {
                         if (drInDNA["alert_when_job_abend"].ToString().Equals(drInDNA["ALERT_NAME"].ToString()))
                         {
-                            strDependencyAlert = strDependencyAlert + strRowILOVEEARTH + "(Job Template: Notify if structural error happens)<br />";
+                            strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify if structural error happens)<br />";
                         }
                     }
                     if (!String.IsNullOrEmpty(drInDNA["alert_when_runs_over_limit"].ToString()))
@@ -435,7 +435,7 @@ public partial class Functions
                             arrstrCommaSeparatedContent[iLoop] = arrstrCommaSeparatedContent[iLoop].Trim();
                             if (arrstrCommaSeparatedContent[iLoop].ToString().Equals(drInDNA["ALERT_NAME"].ToString()))
                             {
-                                strDependencyAlert = strDependencyAlert + strRowILOVEEARTH + "(Job Template: Notify if Job runs more than x hours x minutes)<br />";
+                                strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify if Job runs more than x hours x minutes)<br />";
                                 break;
                             }
                         }                        
@@ -449,7 +449,7 @@ public partial class Functions
                             arrstrCommaSeparatedContent[iLoop] = arrstrCommaSeparatedContent[iLoop].Trim();
                             if (arrstrCommaSeparatedContent[iLoop].ToString().Equals(drInDNA["ALERT_NAME"].ToString()))
                             {
-                                strDependencyAlert = strDependencyAlert + strRowILOVEEARTH + "(Job Template: Notify if Job is late more than x hours x minutes)<br />";
+                                strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify if Job is late more than x hours x minutes)<br />";
                                 break;
                             }
                         }  
@@ -463,7 +463,7 @@ public partial class Functions
                             arrstrCommaSeparatedContent[iLoop] = arrstrCommaSeparatedContent[iLoop].Trim();
                             if (arrstrCommaSeparatedContent[iLoop].ToString().Equals(drInDNA["ALERT_NAME"].ToString()))
                             {
-                                strDependencyAlert = strDependencyAlert + strRowILOVEEARTH + "(Job Template: Notify if Job has not started by time)<br />";
+                                strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify if Job has not started by time)<br />";
                                 break;
                             }
                         }  
@@ -477,7 +477,7 @@ public partial class Functions
                             arrstrCommaSeparatedContent[iLoop] = arrstrCommaSeparatedContent[iLoop].Trim();
                             if (arrstrCommaSeparatedContent[iLoop].ToString().Equals(drInDNA["ALERT_NAME"].ToString()))
                             {
-                                strDependencyAlert = strDependencyAlert + strRowILOVEEARTH + "(Job Template: Notify if Job has not ended by time)<br />";
+                                strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify if Job has not ended by time)<br />";
                                 break;
                             }
                         }  
@@ -496,7 +496,7 @@ public partial class Functions
                     if (!String.IsNullOrEmpty(drInDNA["DEFINITION"].ToString()))
                     {
                         arrstrNewLineSeparatedContent = drInDNA["DEFINITION"].ToString().Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
-                        strRowILOVEEARTH = HttpUtility.HtmlEncode(drInDNA["MACRO"].ToString());
+                        strDependentObjectName = HttpUtility.HtmlEncode(drInDNA["MACRO"].ToString());
                         foreach (string strNAString in arrstrNewLineSeparatedContent)
                         {
                             strLine = strNAString;
@@ -515,7 +515,7 @@ public partial class Functions
                         }//end of foreach
                         if (iResult > 0)
                         {
-                            strDependencyAlert = strDependencyAlert + strRowILOVEEARTH + "(Macro: Alert)<br />";
+                            strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Macro: Alert)<br />";
                             iResult = 0;
                         }
                         stbuilder1.Append(" UPDATE [AJS_MACRO] SET [DEFINITION] ='" + L1000_EscapeSQLString(strListOfJobsAndMacros) + "'" + strNewLine);
