@@ -373,7 +373,7 @@ public partial class Functions
                     strSB.Append("\t) " + NEW_LINE);
 
                     //// DB operation
-                    szPCKey = objDBOp.C1030_GetValue(strSB.ToString(), out OUT_szError).ToString().ToString();
+                    szPCKey = objDBOp.C1030_GetValue(strSB.ToString(), out OUT_szError).ToString();
                 }
                 else
                 {
@@ -381,7 +381,7 @@ public partial class Functions
                     if (intCalType == 3)
                     {
                         strSB.Append("SELECT pckey from AJS_CALENDAR WHERE type=" + intCalType);
-                        szPCKey = objDBOp.C1030_GetValue(strSB.ToString(), out OUT_szError).ToString().ToString();
+                        szPCKey = objDBOp.C1030_GetValue(strSB.ToString(), out OUT_szError).ToString();
                     }
                     else
                     {

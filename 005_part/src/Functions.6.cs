@@ -614,11 +614,11 @@ public partial class Functions
 
             if (!string.IsNullOrEmpty(IN_szJobPCKeys))
             {
-                szPCKeyArray = (IN_szJobPCKeys).Split(',');
+                szPCKeyArray = IN_szJobPCKeys.Split(',');
                 // STEP 1: This will release
                 for (i = 0; i < szPCKeyArray.Length; i++)
                 {
-                    PCKey = Int32.Parse((string)szPCKeyArray[i]);
+                    PCKey = Int32.Parse(szPCKeyArray[i]);
                     m_iCount = szPCKeyArray.Length - i;
                     objJob.ReleaseJob(PCKey, 0);
                 }
