@@ -344,7 +344,7 @@ public partial class Functions
 
                 if (IN_objFilter.DateMasks.ShowNextJobInstance.ToLower() == "true")
                 {
-                    szCondition = szCondition + "  AND ([RUN_JOB_AFTER]\t>=\tGETDATE() OR STATUS <> 2)" + szLineBreak;
+                    szCondition = szCondition + "  AND ([RUN_JOB_AFTER]\t>=\tGETDATE() OR STATUS <> " + (int)JobRunStatus.Starting + ")" + szLineBreak;
                 }
             }
 
@@ -380,13 +380,13 @@ public partial class Functions
             if (IN_szStatus == "99")
             {
                 szsqlCmd.Append(" AND (((USE_FILE_DEPENDENCY = 1 OR [USE_JOB_DEPENDENCY] = 1 OR [USE_ODBC_DEPENDENCY] = 1)  AND [WAIT_DEPENDENCY] = 1)  AND  (STATUS <> "
-                                 + "8"
+                                 + (int)JobRunStatus.Deactivated
                                  + " AND STATUS <> "
-                                 + "10"
+                                 + (int)JobRunStatus.Restart
                                  + " AND STATUS <> "
-                                 + "4"
+                                 + (int)JobRunStatus.Success
                                  + " AND STATUS <> "
-                                 + "2"
+                                 + (int)JobRunStatus.Starting
                                  + "))");
             }
             else if (IN_szStatus == "0")
