@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# The site on 127.0.0.1:8080: Debian's mono-fastcgi-server4 serves 006_part behind nginx.
+# The site on 127.0.0.1:8080: Debian's mono-fastcgi-server4 serves WebConsole behind nginx.
 #   ./site.sh start   builds the site and starts it
 #   ./site.sh stop    stops what start started
 #   ./site.sh test    builds, starts the site, runs every test, stops the site
@@ -11,11 +11,11 @@ run=${SITE_RUN:-/tmp/webconsole-site}
 export MONO_IOMAP=all
 
 start() {
-    dotnet build 006_part/Web.csproj
+    dotnet build WebConsole/Web.csproj
     stop
     mkdir -p "$run"
-    sed -e "s#@ROOT@#$top/006_part#g" -e "s#@RUN@#$run#g" host/nginx.conf > "$run/nginx.conf"
-    nohup fastcgi-mono-server4 /applications=/:"$top/006_part" /socket=tcp:127.0.0.1:9000 > "$run/fastcgi.log" 2>&1 &
+    sed -e "s#@ROOT@#$top/WebConsole#g" -e "s#@RUN@#$run#g" host/nginx.conf > "$run/nginx.conf"
+    nohup fastcgi-mono-server4 /applications=/:"$top/WebConsole" /socket=tcp:127.0.0.1:9000 > "$run/fastcgi.log" 2>&1 &
     echo $! > "$run/fastcgi.pid"
     nginx -c "$run/nginx.conf"
     for _ in $(seq 60); do
