@@ -268,7 +268,7 @@ public partial class Functions
         objLog.C2040_LogWrite(Logger.LogLevel.LOG_LEVEL_INTERNALS, "L2040_EscapeXMLString");
         objLog.C2030_LogParam(Logger.LogLevel.LOG_LEVEL_DEBUG, "IN_szData", IN_szData);
 
-        //Only escape basic strings like " '  < >
+        //Only escape basic strings like & " ' < >
         string x_szData = IN_szData;
 
         if (x_szData != null && !String.IsNullOrEmpty(x_szData))
