@@ -62,12 +62,12 @@ public partial class Functions
                     if (dsResult != null && dsResult.Tables.Count > 0 && dsResult.Tables[0].Rows.Count > 0)
                     {
                         strALERT = strAlert.ToUpper();
-                        foreach (DataRow drInIL0VEETH in dsResult.Tables[0].Rows)
+                        foreach (DataRow drJobTemplate in dsResult.Tables[0].Rows)
                         {
-                            strDependentObjectName = HttpUtility.HtmlEncode(drInIL0VEETH["NAME"].ToString());
-                            if (!String.IsNullOrEmpty(drInIL0VEETH["exit_code_handling"].ToString()))
+                            strDependentObjectName = HttpUtility.HtmlEncode(drJobTemplate["NAME"].ToString());
+                            if (!String.IsNullOrEmpty(drJobTemplate["exit_code_handling"].ToString()))
                             {
-                                arrstrSlicedString = drInIL0VEETH["exit_code_handling"].ToString().Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+                                arrstrSlicedString = drJobTemplate["exit_code_handling"].ToString().Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
                                 foreach (string strSlicedString in arrstrSlicedString)
                                 {
                                     strLine = strSlicedString;
@@ -86,70 +86,70 @@ public partial class Functions
                                     iResult = 0;
                                 }
                             }
-                            if (!String.IsNullOrEmpty(drInIL0VEETH["alert_when_job_start"].ToString()))
+                            if (!String.IsNullOrEmpty(drJobTemplate["alert_when_job_start"].ToString()))
                             {
-                                if (drInIL0VEETH["alert_when_job_start"].ToString().Equals(drInIL0VEETH["ALERT_NAME"].ToString()))
+                                if (drJobTemplate["alert_when_job_start"].ToString().Equals(drJobTemplate["ALERT_NAME"].ToString()))
                                 {
                                     strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify when Job starts)<br />";
                                 }
                             }
-                            if (!String.IsNullOrEmpty(drInIL0VEETH["alert_when_job_abend"].ToString()))
+                            if (!String.IsNullOrEmpty(drJobTemplate["alert_when_job_abend"].ToString()))
                             {
-                                if (drInIL0VEETH["alert_when_job_abend"].ToString().Equals(drInIL0VEETH["ALERT_NAME"].ToString()))
+                                if (drJobTemplate["alert_when_job_abend"].ToString().Equals(drJobTemplate["ALERT_NAME"].ToString()))
                                 {
                                     strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify if structural error happens)<br />";
                                 }
                             }
-                            if (!String.IsNullOrEmpty(drInIL0VEETH["alert_when_runs_over_limit"].ToString()))
+                            if (!String.IsNullOrEmpty(drJobTemplate["alert_when_runs_over_limit"].ToString()))
                             {
                                 arrstrSpaceSeparatedContent1 = new string[0];
-                                arrstrSpaceSeparatedContent1 = drInIL0VEETH["alert_when_runs_over_limit"].ToString().Split(',');
+                                arrstrSpaceSeparatedContent1 = drJobTemplate["alert_when_runs_over_limit"].ToString().Split(',');
                                 for (int iLoop = 0; iLoop < arrstrSpaceSeparatedContent1.Length; iLoop++ )
                                 {
                                     arrstrSpaceSeparatedContent1[iLoop] = arrstrSpaceSeparatedContent1[iLoop].Trim();
-                                    if (arrstrSpaceSeparatedContent1[iLoop].ToString().Equals(drInIL0VEETH["ALERT_NAME"].ToString()))
+                                    if (arrstrSpaceSeparatedContent1[iLoop].ToString().Equals(drJobTemplate["ALERT_NAME"].ToString()))
                                     {
                                         strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify if Job runs more than x hours x minutes)<br />";
                                         break;
                                     }
                                 }                                
                             }
-                            if (!String.IsNullOrEmpty(drInIL0VEETH["alert_when_job_late"].ToString()))
+                            if (!String.IsNullOrEmpty(drJobTemplate["alert_when_job_late"].ToString()))
                             {
                                 arrstrSpaceSeparatedContent1 = new string[0];
-                                arrstrSpaceSeparatedContent1 = drInIL0VEETH["alert_when_job_late"].ToString().Split(',');
+                                arrstrSpaceSeparatedContent1 = drJobTemplate["alert_when_job_late"].ToString().Split(',');
                                 for (int iLoop = 0; iLoop < arrstrSpaceSeparatedContent1.Length; iLoop++)
                                 {
                                     arrstrSpaceSeparatedContent1[iLoop] = arrstrSpaceSeparatedContent1[iLoop].Trim();
-                                    if (arrstrSpaceSeparatedContent1[iLoop].ToString().Equals(drInIL0VEETH["ALERT_NAME"].ToString()))
+                                    if (arrstrSpaceSeparatedContent1[iLoop].ToString().Equals(drJobTemplate["ALERT_NAME"].ToString()))
                                     {
                                         strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify if Job is late more than x hours x minutes)<br />";
                                         break;
                                     }
                                 }  
                             }
-                            if (!String.IsNullOrEmpty(drInIL0VEETH["alert_when_job_start_late"].ToString()))
+                            if (!String.IsNullOrEmpty(drJobTemplate["alert_when_job_start_late"].ToString()))
                             {
                                 arrstrSpaceSeparatedContent1 = new string[0];
-                                arrstrSpaceSeparatedContent1 = drInIL0VEETH["alert_when_job_start_late"].ToString().Split(',');
+                                arrstrSpaceSeparatedContent1 = drJobTemplate["alert_when_job_start_late"].ToString().Split(',');
                                 for (int iLoop = 0; iLoop < arrstrSpaceSeparatedContent1.Length; iLoop++)
                                 {
                                     arrstrSpaceSeparatedContent1[iLoop] = arrstrSpaceSeparatedContent1[iLoop].Trim();
-                                    if (arrstrSpaceSeparatedContent1[iLoop].ToString().Equals(drInIL0VEETH["ALERT_NAME"].ToString()))
+                                    if (arrstrSpaceSeparatedContent1[iLoop].ToString().Equals(drJobTemplate["ALERT_NAME"].ToString()))
                                     {
                                         strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify if Job has not started by time)<br />";
                                         break;
                                     }
                                 }  
                             }
-                            if (!String.IsNullOrEmpty(drInIL0VEETH["alert_when_job_end_late"].ToString()))
+                            if (!String.IsNullOrEmpty(drJobTemplate["alert_when_job_end_late"].ToString()))
                             {
                                 arrstrSpaceSeparatedContent1 = new string[0];
-                                arrstrSpaceSeparatedContent1 = drInIL0VEETH["alert_when_job_end_late"].ToString().Split(',');
+                                arrstrSpaceSeparatedContent1 = drJobTemplate["alert_when_job_end_late"].ToString().Split(',');
                                 for (int iLoop = 0; iLoop < arrstrSpaceSeparatedContent1.Length; iLoop++)
                                 {
                                     arrstrSpaceSeparatedContent1[iLoop] = arrstrSpaceSeparatedContent1[iLoop].Trim();
-                                    if (arrstrSpaceSeparatedContent1[iLoop].ToString().Equals(drInIL0VEETH["ALERT_NAME"].ToString()))
+                                    if (arrstrSpaceSeparatedContent1[iLoop].ToString().Equals(drJobTemplate["ALERT_NAME"].ToString()))
                                     {
                                         strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify if Job has not ended by time)<br />";
                                         break;
@@ -166,12 +166,12 @@ public partial class Functions
                         {
                             strALERT = strAlert.ToUpper();
                         }
-                        foreach (DataRow drInDNA in dsResult.Tables[1].Rows)
+                        foreach (DataRow drMacro in dsResult.Tables[1].Rows)
                         {                
-                            strDependentObjectName = HttpUtility.HtmlEncode(drInDNA["MACRO"].ToString());
-                            if (!String.IsNullOrEmpty(drInDNA["DEFINITION"].ToString()))
+                            strDependentObjectName = HttpUtility.HtmlEncode(drMacro["MACRO"].ToString());
+                            if (!String.IsNullOrEmpty(drMacro["DEFINITION"].ToString()))
                             {
-                                arrstrSpaceSeparatedContent = drInDNA["DEFINITION"].ToString().Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+                                arrstrSpaceSeparatedContent = drMacro["DEFINITION"].ToString().Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
                                 foreach (string strSlicedString in arrstrSpaceSeparatedContent)
                                 {
                                     strLine = strSlicedString;
@@ -388,12 +388,12 @@ public partial class Functions
             if (dsResult != null && dsResult.Tables.Count > 0 && dsResult.Tables[0].Rows.Count > 0)
             {
                 strALERT = strAlert.ToUpper();
-                foreach (DataRow drInDNA in dsResult.Tables[0].Rows)
+                foreach (DataRow drJobTemplate in dsResult.Tables[0].Rows)
                 {
-                    strDependentObjectName = HttpUtility.HtmlEncode(drInDNA["NAME"].ToString());
-                    if (!String.IsNullOrEmpty(drInDNA["exit_code_handling"].ToString()))
+                    strDependentObjectName = HttpUtility.HtmlEncode(drJobTemplate["NAME"].ToString());
+                    if (!String.IsNullOrEmpty(drJobTemplate["exit_code_handling"].ToString()))
                     {
-                        arrstrNewLineSeparatedContent = drInDNA["exit_code_handling"].ToString().Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+                        arrstrNewLineSeparatedContent = drJobTemplate["exit_code_handling"].ToString().Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
                         foreach (string strSpcSeparatedContent in arrstrNewLineSeparatedContent)
                         {
                             strLine = strSpcSeparatedContent;
@@ -412,70 +412,70 @@ public partial class Functions
                             iCount = 0;
                         }
                     }
-                    if (!String.IsNullOrEmpty(drInDNA["alert_when_job_start"].ToString()))
+                    if (!String.IsNullOrEmpty(drJobTemplate["alert_when_job_start"].ToString()))
                     {
-                        if (drInDNA["alert_when_job_start"].ToString().Equals(drInDNA["ALERT_NAME"].ToString()))
+                        if (drJobTemplate["alert_when_job_start"].ToString().Equals(drJobTemplate["ALERT_NAME"].ToString()))
                         {
                             strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify when Job starts)<br />";
                         }
                     }
-                    if (!String.IsNullOrEmpty(drInDNA["alert_when_job_abend"].ToString()))
+                    if (!String.IsNullOrEmpty(drJobTemplate["alert_when_job_abend"].ToString()))
                     {
-                        if (drInDNA["alert_when_job_abend"].ToString().Equals(drInDNA["ALERT_NAME"].ToString()))
+                        if (drJobTemplate["alert_when_job_abend"].ToString().Equals(drJobTemplate["ALERT_NAME"].ToString()))
                         {
                             strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify if structural error happens)<br />";
                         }
                     }
-                    if (!String.IsNullOrEmpty(drInDNA["alert_when_runs_over_limit"].ToString()))
+                    if (!String.IsNullOrEmpty(drJobTemplate["alert_when_runs_over_limit"].ToString()))
                     {
                         arrstrCommaSeparatedContent = new string[0];
-                        arrstrCommaSeparatedContent = drInDNA["alert_when_runs_over_limit"].ToString().Split(',');
+                        arrstrCommaSeparatedContent = drJobTemplate["alert_when_runs_over_limit"].ToString().Split(',');
                         for (int iLoop = 0; iLoop < arrstrCommaSeparatedContent.Length; iLoop++)
                         {
                             arrstrCommaSeparatedContent[iLoop] = arrstrCommaSeparatedContent[iLoop].Trim();
-                            if (arrstrCommaSeparatedContent[iLoop].ToString().Equals(drInDNA["ALERT_NAME"].ToString()))
+                            if (arrstrCommaSeparatedContent[iLoop].ToString().Equals(drJobTemplate["ALERT_NAME"].ToString()))
                             {
                                 strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify if Job runs more than x hours x minutes)<br />";
                                 break;
                             }
                         }                        
                     }
-                    if (!String.IsNullOrEmpty(drInDNA["alert_when_job_late"].ToString()))
+                    if (!String.IsNullOrEmpty(drJobTemplate["alert_when_job_late"].ToString()))
                     {
                         arrstrCommaSeparatedContent = new string[0];
-                        arrstrCommaSeparatedContent = drInDNA["alert_when_job_late"].ToString().Split(',');
+                        arrstrCommaSeparatedContent = drJobTemplate["alert_when_job_late"].ToString().Split(',');
                         for (int iLoop = 0; iLoop < arrstrCommaSeparatedContent.Length; iLoop++)
                         {
                             arrstrCommaSeparatedContent[iLoop] = arrstrCommaSeparatedContent[iLoop].Trim();
-                            if (arrstrCommaSeparatedContent[iLoop].ToString().Equals(drInDNA["ALERT_NAME"].ToString()))
+                            if (arrstrCommaSeparatedContent[iLoop].ToString().Equals(drJobTemplate["ALERT_NAME"].ToString()))
                             {
                                 strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify if Job is late more than x hours x minutes)<br />";
                                 break;
                             }
                         }  
                     }
-                    if (!String.IsNullOrEmpty(drInDNA["alert_when_job_start_late"].ToString()))
+                    if (!String.IsNullOrEmpty(drJobTemplate["alert_when_job_start_late"].ToString()))
                     {
                         arrstrCommaSeparatedContent = new string[0];
-                        arrstrCommaSeparatedContent = drInDNA["alert_when_job_start_late"].ToString().Split(',');
+                        arrstrCommaSeparatedContent = drJobTemplate["alert_when_job_start_late"].ToString().Split(',');
                         for (int iLoop = 0; iLoop < arrstrCommaSeparatedContent.Length; iLoop++)
                         {
                             arrstrCommaSeparatedContent[iLoop] = arrstrCommaSeparatedContent[iLoop].Trim();
-                            if (arrstrCommaSeparatedContent[iLoop].ToString().Equals(drInDNA["ALERT_NAME"].ToString()))
+                            if (arrstrCommaSeparatedContent[iLoop].ToString().Equals(drJobTemplate["ALERT_NAME"].ToString()))
                             {
                                 strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify if Job has not started by time)<br />";
                                 break;
                             }
                         }  
                     }
-                    if (!String.IsNullOrEmpty(drInDNA["alert_when_job_end_late"].ToString()))
+                    if (!String.IsNullOrEmpty(drJobTemplate["alert_when_job_end_late"].ToString()))
                     {
                         arrstrCommaSeparatedContent = new string[0];
-                        arrstrCommaSeparatedContent = drInDNA["alert_when_job_end_late"].ToString().Split(',');
+                        arrstrCommaSeparatedContent = drJobTemplate["alert_when_job_end_late"].ToString().Split(',');
                         for (int iLoop = 0; iLoop < arrstrCommaSeparatedContent.Length; iLoop++)
                         {
                             arrstrCommaSeparatedContent[iLoop] = arrstrCommaSeparatedContent[iLoop].Trim();
-                            if (arrstrCommaSeparatedContent[iLoop].ToString().Equals(drInDNA["ALERT_NAME"].ToString()))
+                            if (arrstrCommaSeparatedContent[iLoop].ToString().Equals(drJobTemplate["ALERT_NAME"].ToString()))
                             {
                                 strDependencyAlert = strDependencyAlert + strDependentObjectName + "(Job Template: Notify if Job has not ended by time)<br />";
                                 break;
@@ -491,12 +491,12 @@ public partial class Functions
                 {
                     strALERT = strAlert.ToUpper();
                 }
-                foreach (DataRow drInDNA in dsResult.Tables[1].Rows)
+                foreach (DataRow drMacro in dsResult.Tables[1].Rows)
                 {                    
-                    if (!String.IsNullOrEmpty(drInDNA["DEFINITION"].ToString()))
+                    if (!String.IsNullOrEmpty(drMacro["DEFINITION"].ToString()))
                     {
-                        arrstrNewLineSeparatedContent = drInDNA["DEFINITION"].ToString().Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
-                        strDependentObjectName = HttpUtility.HtmlEncode(drInDNA["MACRO"].ToString());
+                        arrstrNewLineSeparatedContent = drMacro["DEFINITION"].ToString().Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+                        strDependentObjectName = HttpUtility.HtmlEncode(drMacro["MACRO"].ToString());
                         foreach (string strNAString in arrstrNewLineSeparatedContent)
                         {
                             strLine = strNAString;
@@ -519,7 +519,7 @@ public partial class Functions
                             iResult = 0;
                         }
                         stbuilder1.Append(" UPDATE [AJS_MACRO] SET [DEFINITION] ='" + L1000_EscapeSQLString(strListOfJobsAndMacros) + "'" + strNewLine);
-                        stbuilder1.Append(" WHERE  [PCKEY] = " + drInDNA["PCKEY"] + strNewLine);
+                        stbuilder1.Append(" WHERE  [PCKEY] = " + drMacro["PCKEY"] + strNewLine);
                         strListOfJobsAndMacros = string.Empty;
                     }
                 }
