@@ -139,9 +139,6 @@ public class Encryption : IDisposable
                 // Decrypting the data
                 szUsername = System.Text.Encoding.UTF8.GetString(objRSACryptoServiceProvider.Decrypt(C5050_ToHexByte(IN_szUsername), false));
                 szPassword = System.Text.Encoding.UTF8.GetString(objRSACryptoServiceProvider.Decrypt(C5050_ToHexByte(IN_szPassword), false));
-
-                // Delete the public and private key Pair
-                File.Delete(szExecutionPath);                
         }
         catch (System.Exception ex)
         {
@@ -152,7 +149,7 @@ public class Encryption : IDisposable
             file = null;
             objRSACryptoServiceProvider = null;
 
-            // Remove the key pair file also when decryption did not complete
+            // Delete the public and private key pair, whether or not decryption completed
             if (!string.IsNullOrEmpty(szKeyFilePath) && File.Exists(szKeyFilePath))
             {
                 try

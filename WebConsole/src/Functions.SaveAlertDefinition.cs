@@ -466,7 +466,7 @@ public partial class Functions
             objDBOperation = null;
         }
 
-        OUT_iNewPCKey = String.IsNullOrEmpty(szPCKeyToUpdate) ? 0 : Convert.ToInt32(szPCKeyToUpdate);
+        int.TryParse(szPCKeyToUpdate, out OUT_iNewPCKey);
 
         if (String.IsNullOrEmpty(OUT_szError))
         {
