@@ -152,6 +152,8 @@ public class WebConsoleTests
             Assert.True(functions.L2220_ValidateQueue("SRV1\\[DEFAULT]\r\nSRV2", out invalid));
             Assert.False(functions.L2220_ValidateQueue("SRV1\\[DEFAULT]\r\nSRV3", out invalid));
             Assert.Equal("SRV3\\*", invalid);
+            // A server with its separator but no queue is not taken as valid.
+            Assert.False(functions.L2220_ValidateQueue("SRV1\\", out invalid));
         });
     }
 

@@ -280,7 +280,7 @@ public partial class Functions
     //      IN_bIsDeleteJobs : What to do with the jobs under the deleted class (If True, delete those Jobs under the deleted class. else set them to GENERIC class)
     //      IN_bHasConfirmedJobDelete : Whether to delete the jobs under the deleted class
     //  Out parameters:
-    //      OUT_szPCKey : PCKEYs of the jobs under the deleted job class, appended together, when those jobs are deleted. Otherwise the empty string
+    //      OUT_szPCKey : PCKEYs of the jobs under the deleted job class, comma-separated, when those jobs are deleted. Otherwise the empty string
     //      OUT_szError : Error message
     //  Return Value:
     //      True - success
@@ -351,7 +351,7 @@ public partial class Functions
                                     {
 
                                         // Appending PCKEY to the OUT parameter
-                                        szPCKeyTemp += m_dtsData.Tables[0].Rows[iIndex].ItemArray[0].ToString();
+                                        szPCKeyTemp += (iIndex > 0 ? "," : "") + m_dtsData.Tables[0].Rows[iIndex].ItemArray[0].ToString();
 
                                     }
                                     OUT_szPCKey = szPCKeyTemp;

@@ -354,7 +354,7 @@ public partial class Functions
                             {
                                 // If table 0 had no rows, szChangedName is still empty here, so it
                                 // takes the stored name as it is, without upper-casing. The macro
-                                // comparison below is case-sensitive.
+                                // comparison below ignores case either way.
                                 if (string.IsNullOrEmpty(szChangedName))
                                 {
                                     szChangedName = szDependencyName;
@@ -374,7 +374,7 @@ public partial class Functions
                                             // single spaces when the tokens are joined back
                                             // together.
                                             szParts = szDeduceData.Trim().Split(' ');
-                                            if (szDeduceData.Trim().Split(' ')[0].Equals(szChangedName))
+                                            if (szDeduceData.Trim().Split(' ')[0].Equals(szChangedName, StringComparison.OrdinalIgnoreCase))
                                             {
                                                 szParts[0] = IN_szNewJobName;
                                                 iCount++;

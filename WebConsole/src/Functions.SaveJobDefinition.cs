@@ -432,7 +432,7 @@ public partial class Functions
                         {
                             sbSQLCmd.Append(" '" + L1000_EscapeSQLString(objJobNode.SelectSingleNode("dependencies/file/alert_satisfied").InnerText) + "'," + szQueueString);
                         }
-                        sbSQLCmd.Append(" " + L2051_FormatSQLNumber(objJobNode.SelectSingleNode("dependencies/file/time_limits/max_time_to_satisfy").InnerText) + "," + szQueueString);
+                        sbSQLCmd.Append(" " + (objJobNode.SelectSingleNode("dependencies/file/time_limits/enabled").InnerText == "0" ? "-1" : L2051_FormatSQLNumber(objJobNode.SelectSingleNode("dependencies/file/time_limits/max_time_to_satisfy").InnerText)) + "," + szQueueString);
                         sbSQLCmd.Append(" " + L2051_FormatSQLNumber(objJobNode.SelectSingleNode("dependencies/file/time_limits/exit_code").InnerText) + "," + szQueueString);
 
 
@@ -474,7 +474,7 @@ public partial class Functions
                         {
                             sbSQLCmd.Append(" '" + L1000_EscapeSQLString(objJobNode.SelectSingleNode("dependencies/job/alert_satisfied").InnerText) + "'," + szQueueString);
                         }
-                        sbSQLCmd.Append(" " + L2051_FormatSQLNumber(objJobNode.SelectSingleNode("dependencies/job/time_limits/max_time_to_satisfy").InnerText) + "," + szQueueString);
+                        sbSQLCmd.Append(" " + (objJobNode.SelectSingleNode("dependencies/job/time_limits/enabled").InnerText == "0" ? "-1" : L2051_FormatSQLNumber(objJobNode.SelectSingleNode("dependencies/job/time_limits/max_time_to_satisfy").InnerText)) + "," + szQueueString);
                         sbSQLCmd.Append(" " + L2051_FormatSQLNumber(objJobNode.SelectSingleNode("dependencies/job/time_limits/exit_code").InnerText) + "," + szQueueString);
 
 
@@ -544,7 +544,7 @@ public partial class Functions
                         {
                             sbSQLCmd.Append(" '" + L1000_EscapeSQLString(objJobNode.SelectSingleNode("dependencies/odbc/alert_satisfied").InnerText) + "'," + szQueueString);
                         }
-                        sbSQLCmd.Append(" " + L2051_FormatSQLNumber(objJobNode.SelectSingleNode("dependencies/odbc/time_limits/max_time_to_satisfy").InnerText) + "," + szQueueString);
+                        sbSQLCmd.Append(" " + (objJobNode.SelectSingleNode("dependencies/odbc/time_limits/enabled").InnerText == "0" ? "-1" : L2051_FormatSQLNumber(objJobNode.SelectSingleNode("dependencies/odbc/time_limits/max_time_to_satisfy").InnerText)) + "," + szQueueString);
                         sbSQLCmd.Append(" " + L2051_FormatSQLNumber(objJobNode.SelectSingleNode("dependencies/odbc/time_limits/exit_code").InnerText) + "," + szQueueString);
 
                         //save NULL if exit_code_handling is empty

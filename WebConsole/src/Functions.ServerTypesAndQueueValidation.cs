@@ -231,8 +231,8 @@ public partial class Functions
     /// <summary>
     /// Checks a CRLF-separated list whose lines are either "server\queue", a bare server, or an
     /// &amp;QM_ macro name. It returns false at the first line that fails and sets OUT_szInvalidQE
-    /// to "server\queue" for that line. An empty list returns true. If an exception occurs, the
-    /// value reached so far is returned.
+    /// to "server\queue" for that line. An empty list returns true. If an exception occurs, false
+    /// is returned.
     /// </summary>
     public bool L2220_ValidateQueue(string IN_szQueueEngine, out string OUT_szInvalidQE)
     {
@@ -388,6 +388,7 @@ public partial class Functions
         catch (Exception ex)
         {
             objLog.C2050_LogMSError(Logger.LogLevel.LOG_LEVEL_LOW, ex, "Error in L2220_ValidateQueue");
+            blnResult = false;
         }
         finally
         {
